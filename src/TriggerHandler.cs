@@ -1,0 +1,11 @@
+using GameEngine;
+using UnityEngine;
+
+/// <summary>
+/// Holds no behaviour.
+/// </summary>
+public class TriggerHandler : MonoBehaviour
+{
+    
+    
+}

@@ -1,0 +1,39 @@
+using UnityEngine;
+using System;
+using System.Xml;
+using GameEngine;
+
+public class WeaponBalanceParser : MonoBehaviour {
+
+	/// <summary>
+	/// Indexed by (int)WeaponID, so enum values must run from zero without gaps.
+	/// </summary>
+	public static WeaponBalance[] list = new WeaponBalance[Enum.GetNames(typeof(WeaponID)).Length];
+	static bool loaded = false;
+
+	public static void Load(string xml){
+
+		// Only the first complete call takes effect; later XML is ignored.
+		if (loaded)
+			return; 
+
+		var xmlDoc = new XmlDocument();
+		xmlDoc.XmlResolver = null;
+		xmlDoc.LoadXml(xml);
+
+		var d0 = xmlDoc.ChildNodes[1];
+
+		foreach (XmlNode node in d0.ChildNodes) {
+			if (node.LocalName != "item") continue;
+
+			WeaponBalance wb = new WeaponBalance();
+			WeaponID wt = (WeaponID)Enum.Parse(typeof(WeaponID), node.Attributes.Item(0).InnerText);
+			wb.damage = float.Parse(node.SelectSingleNode("damage").InnerText); 
+			wb.recoil = float.Parse(node.SelectSingleNode("recoil").InnerText); 
+
+			WeaponBalanceParser.list[(int)wt] = wb;
+		}
+
+		loaded = true;
+	}
+}
