@@ -1,8 +1,5 @@
 using System.Collections.Generic;
-using Facebook.Unity.SocialGame;
 using GameEngine;
-using DataProviders;
-using VacuumShaders;
 using UnityEngine;
 using UnityEngine.UI;
 

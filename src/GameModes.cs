@@ -6,7 +6,6 @@ using UnityEngine.AI;
 
 using Random = UnityEngine.Random;
 using UnityEngine.UI;
-using Table = SuperScrollList.Table;
 
 /// <summary>
 /// Base mode: it prebuilds NPC pools per enemy type in Awake and hands out rewards. Subclasses

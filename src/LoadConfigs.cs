@@ -1,8 +1,40 @@
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
-/// This component has no members and adds no behaviour.
+/// Loads the game's config (Resources/Config.xml) when the game starts: weapon balance, the
+/// survival waves and the rampage missions. It runs before every other script's Awake, and only
+/// once per process, because the wave and rampage lists are appended to on every load, so a
+/// scene reload must not load them again.
 /// </summary>
+[DefaultExecutionOrder(-3000)]
 public class LoadConfigs : MonoBehaviour
 {
+	private const string FILE = "Config";
+
+	private static bool loaded;
+
+	private void Awake()
+	{
+		if (loaded)
+		{
+			return;
+		}
+		string xml = Resources.Load<TextAsset>(FILE).text;
+
+		// The parsers read numbers in the current culture; the file writes them with a point.
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+		try
+		{
+			WeaponBalanceParser.Load(xml);
+			ModeDataSurvival.Load(xml);
+			ModeDataRampage.Load(xml);
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
+		}
+		loaded = true;
+	}
 }

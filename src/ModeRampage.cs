@@ -8,7 +8,6 @@ using Random = UnityEngine.Random;
 using UnityEngine.SceneManagement;
 using UnityEngine.Advertisements;
 using UnityEngine.UI;
-using Table = SuperScrollList.Table;
 
 #pragma warning restore CS0618
 

@@ -8,9 +8,7 @@ using UnityEngine.AI;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
-using Pool = PathologicalGames.PoolManager;
 using Random = UnityEngine.Random;
-using Table = SuperScrollList.Table;
 
 /// <summary>
 /// Survival: each wave reuses pooled NPCs, scales their stats, and respawns dead ones near the

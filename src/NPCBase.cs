@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using AldaNia;
 using UnityEngine.AI;
-using MoreMountains.Feedbacks;
-using Stores.Donation;
 using Sirenix.OdinInspector;
 using EnemyActions = GameEngine.EnemyActions;
 using DamageTypes = GameEngine.DamageTypes;
@@ -468,8 +466,8 @@ public class NPCBase : Character, IDamagable
                     if (currentAction == value)
                         return;
 
-                    // Death in classic mode
-                    if (Game.currentTypeGame == Game.TypeGame.Classic)
+                    // Death in rampage mode
+                    if (Game.currentTypeGame == Game.TypeGame.Rampage)
                     {
                         if (behtype != BehaviorType.Civilian)
                         {

@@ -6,7 +6,6 @@ using TouchControlsKit;
 using UnityEngine;
 using UnityEngine.AI;
 using UnityEngine.SceneManagement;
-using Stores;
 using UnityEngine.UI;
 using Sirenix.Serialization;
 

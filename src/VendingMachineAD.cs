@@ -5,7 +5,6 @@ using UnityEngine.UI;
 using DraveLio;
 
 using GameEngine;
-using Facebook.Unity;
 
 /// <summary>
 /// Window that grants reward money, either directly when ads are disabled or after a finished

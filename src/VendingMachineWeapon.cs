@@ -2,7 +2,6 @@ using System;
 using UnityEngine.Advertisements;
 using GameEngine;
 using UnityEngine;
-using UnityEngine.SocialPlatforms;
 using UnityEngine.UI;
 
 using DraveLio;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.Advertisements;
 using UnityEngine.SceneManagement;
-using SelesSDK.GDPR;
 using System.Collections;
 using UnityEngine.Events;
 

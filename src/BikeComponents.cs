@@ -1,0 +1,4 @@
+/// <summary>A bike's parts (see VehicleComponents).</summary>
+public class BikeComponents : VehicleComponents
+{
+}

@@ -1,0 +1,60 @@
+using GameEngine;
+using TouchControlsKit;
+using UnityEngine;
+
+/// <summary>
+/// The player's third-person camera. The HUD touchpad (Engine.UI.rotation) turns it: its
+/// horizontal axis turns the yaw (camAngleX), its vertical axis the pitch, scaled by
+/// mouseSensitivity (or mouseSensitivityAIM while aiming). The camera rig (the player's
+/// cameraParent, with the camera as its child) follows the player's camera pivot: camPivot[0]
+/// normally, camPivot[1] while aiming, mirrored to the left shoulder when aimIsRightSide is off.
+/// </summary>
+public class CameraBehaviour : MonoBehaviour
+{
+	public float mouseSensitivity = 1f;
+	public float mouseSensitivityAIM = 0.5f;
+	public string touchpadName = "Touchpad";
+
+	/// <summary>Yaw in degrees (around the vertical axis).</summary>
+	[HideInInspector] public float camAngleX;
+	/// <summary>Pitch in degrees, kept between minAngleY and maxAngleY.</summary>
+	[HideInInspector] public float camAngleY;
+	public float minAngleY = -40f;
+	public float maxAngleY = 60f;
+
+	public bool aimIsRightSide = true;
+	public float followSpeed = 12f;
+
+	PlayerBase player;
+
+	void Awake()
+	{
+		player = GetComponent<PlayerBase>();
+		camAngleX = transform.eulerAngles.y;
+	}
+
+	void LateUpdate()
+	{
+		if (Engine.UI.rotation.isActiveAndEnabled)
+		{
+			float sensitivity = player.aim ? mouseSensitivityAIM : mouseSensitivity;
+			camAngleX += TCKInput.GetAxis(touchpadName, EAxisType.Horizontal) * sensitivity;
+			camAngleY -= TCKInput.GetAxis(touchpadName, EAxisType.Vertical) * sensitivity;
+		}
+		camAngleX = Mathf.Repeat(camAngleX, 360f);
+		camAngleY = Mathf.Clamp(camAngleY, minAngleY, maxAngleY);
+
+		Vector3 pivot = player.camPivot[player.aim ? 1 : 0].position;
+		if (player.aim && !aimIsRightSide)
+		{
+			// Mirror the shoulder offset to the player's left side.
+			Vector3 offset = pivot - transform.position;
+			float side = Vector3.Dot(offset, transform.right);
+			pivot -= transform.right * (2f * side);
+		}
+
+		Transform rig = player.cameraParent;
+		rig.position = Vector3.Lerp(rig.position, pivot, followSpeed * Time.deltaTime);
+		rig.rotation = Quaternion.Euler(camAngleY, camAngleX, 0f);
+	}
+}

@@ -1,0 +1,4 @@
+/// <summary>A car's parts (see VehicleComponents).</summary>
+public class CarComponents : VehicleComponents
+{
+}

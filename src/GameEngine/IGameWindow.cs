@@ -1,0 +1,10 @@
+namespace GameEngine
+{
+	/// <summary>
+	/// A game window that UI.HideGameWindow can close (UI.currentWindow).
+	/// </summary>
+	public interface IGameWindow
+	{
+		void Hide();
+	}
+}

@@ -1,0 +1,63 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// Game settings kept between sessions (as JSON in PlayerPrefs), and the wave whose reward the
+/// reward scene shows.
+/// </summary>
+public static class SettingsManager
+{
+	private const string KEY = "settings";
+
+	[Serializable]
+	public class Settings
+	{
+		/// <summary>
+		/// Camera rotation speed, normal and while aiming.
+		/// </summary>
+		public float sensitivity = 1f;
+		public float sensitivityAIM = 0.5f;
+
+		/// <summary>
+		/// Scales enemy health and damage; 1 is normal.
+		/// </summary>
+		public float difficulty = 1f;
+	}
+
+	private static Settings current;
+
+	/// <summary>
+	/// Read from PlayerPrefs on first use; defaults when nothing was saved.
+	/// </summary>
+	public static Settings settings
+	{
+		get
+		{
+			if (current == null)
+			{
+				string json = PlayerPrefs.GetString(KEY, string.Empty);
+				current = json == string.Empty ? new Settings() : JsonUtility.FromJson<Settings>(json);
+			}
+			return current;
+		}
+	}
+
+	/// <summary>
+	/// Set by the mode before the reward scene loads; that scene pays its bonuses.
+	/// </summary>
+	public static ModeDataSurvival.WaveInfo waveForReward;
+
+	public static float difficultyFactor()
+	{
+		return settings.difficulty;
+	}
+
+	/// <summary>
+	/// Stores the current settings for the next session.
+	/// </summary>
+	public static void Save()
+	{
+		PlayerPrefs.SetString(KEY, JsonUtility.ToJson(settings));
+		PlayerPrefs.Save();
+	}
+}

@@ -1,0 +1,64 @@
+// Stand-in for the ads SDK (UnityEngine.Advertisements): ads are ready once Initialize was called;
+// a shown ad "plays" at once and reports its result to ShowOptions.resultCallback. The result is
+// Advertisement.nextResult (Finished unless the host or a test sets otherwise); an ad shown before
+// Initialize fails.
+using System;
+
+namespace UnityEngine.Advertisements
+{
+    public enum ShowResult
+    {
+        Failed,
+        Skipped,
+        Finished
+    }
+
+    public class ShowOptions
+    {
+        public Action<ShowResult> resultCallback;
+    }
+
+    public static class Advertisement
+    {
+        /// <summary>The result every shown ad reports.</summary>
+        public static ShowResult nextResult = ShowResult.Finished;
+
+        private static bool initialized;
+
+        public static void Initialize(string gameId)
+        {
+            initialized = true;
+        }
+
+        public static bool IsReady()
+        {
+            return initialized;
+        }
+
+        public static bool IsReady(string placementId)
+        {
+            return initialized;
+        }
+
+        public static void Show()
+        {
+            Show(null, null);
+        }
+
+        public static void Show(string placementId, ShowOptions options)
+        {
+            ShowResult result = initialized ? nextResult : ShowResult.Failed;
+            Debug.Log("[Ads] shown " + (placementId ?? "default") + ": " + result);
+            if (options != null && options.resultCallback != null)
+            {
+                options.resultCallback(result);
+            }
+        }
+
+        internal static void ResetState()
+        {
+            initialized = false;
+            nextResult = ShowResult.Finished;
+        }
+    }
+}
