@@ -37,7 +37,7 @@ public static class GameScene
 			weapon.id = id;
 			weapon.type = id == WeaponID.Grenade ? Types.WeaponType.Grenade
 				: id >= WeaponID.Armature && id <= WeaponID.Baseball ? Types.WeaponType.Melee : Types.WeaponType.Pistol;
-			weapon.maxInClipBullets = weapon.type == Types.WeaponType.Melee ? 1 : id == WeaponID.Pistol ? 12 : id == WeaponID.Minigun ? 100 : 30;
+			weapon.maxInClipBullets = weapon.type == Types.WeaponType.Melee || weapon.type == Types.WeaponType.Grenade ? 1 : id == WeaponID.Pistol ? 12 : id == WeaponID.Minigun ? 100 : 30;
 			weapon.leftHand = Child(go, "LeftHand").transform;
 			weapon.rightHand = Child(go, "RightHand").transform;
 		});
@@ -92,7 +92,7 @@ public static class GameScene
 		ui.killStreakAnimation = ui.killStreak.gameObject.AddComponent<Animation>();
 		ui.headshotAnimation = Add<Animation>(hud, "Headshot");
 		ui.headshotAnimation.gameObject.AddComponent<Image>();
-		ui.strickSprites = new List<Sprite> { new Sprite(), new Sprite(), new Sprite(), new Sprite(), new Sprite() };
+		ui.strickSprites = new List<Sprite> { new Sprite(), new Sprite(), new Sprite(), new Sprite(), new Sprite(), new Sprite() };
 		ui.rotation = Add<TouchControlsKit.TCKTouchpad>(hud, "Touchpad");
 		ui.hpOffer = Child(hud, "HPOffer");
 		ui.armorOffer = Child(hud, "ArmorOffer");
@@ -173,8 +173,9 @@ public static class GameScene
 		player.armor = 100;
 		player.currentHealth = 100;
 
-		player.transformToRotate = Child(go, "Spine").transform;
-		player.aimHelperSpine = player.transformToRotate;
+		// The body turns as a whole (the animator's object); the spine bone takes the aim.
+		player.transformToRotate = go.transform;
+		player.aimHelperSpine = Child(go, "Spine").transform;
 		player.aimHelper = Child(go, "AimHelper").transform;
 		player.aimHelper.localPosition = new Vector3(0, 1.4f, 0);
 		player.cameraParent = Child(go, "CameraParent").transform;
@@ -199,6 +200,10 @@ public static class GameScene
 		player.panelVehicle2 = Child(hud, name + "Vehicle");
 		player.startupWeapons = new Dictionary<WeaponID, int> { { WeaponID.Pistol, 48 }, { WeaponID.Baseball, 1 } };
 		player.savedWeapons = new Dictionary<WeaponID, int>();
+		player.allWeapons = new List<WeaponBase>();
+		foreach (WeaponID id in System.Enum.GetValues(typeof(WeaponID))) player.allWeapons.Add(Files.GetObject<WeaponBase>("Weapons/" + id));
+		player.prefabGrenade = Files.GetObject<WeaponBase>("Weapons/Grenade");
+		player.immortalEffect = Add<ParticleSystem>(go, "ImmortalEffect");
 		return player;
 	}
 

@@ -1,4 +1,6 @@
-/// <summary>A bike's parts (see VehicleComponents).</summary>
-public class BikeComponents : VehicleComponents
+using UnityEngine;
+
+/// <summary>A bike's parts; VehicleBase switches them off when the bike blows up.</summary>
+public class BikeComponents : MonoBehaviour
 {
 }

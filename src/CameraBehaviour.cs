@@ -6,24 +6,24 @@ using UnityEngine;
 /// The player's third-person camera. The HUD touchpad (Engine.UI.rotation) turns it: its
 /// horizontal axis turns the yaw (camAngleX), its vertical axis the pitch, scaled by
 /// mouseSensitivity (or mouseSensitivityAIM while aiming). The camera rig (the player's
-/// cameraParent, with the camera as its child) follows the player's camera pivot: camPivot[0]
-/// normally, camPivot[1] while aiming, mirrored to the left shoulder when aimIsRightSide is off.
+/// cameraParent) follows the player's camera pivot, camPivot[0] normally, camPivot[1] while
+/// aiming, mirrored to the left shoulder when aimIsRightSide is off; the camera takes the rig's
+/// place and turn.
 /// </summary>
 public class CameraBehaviour : MonoBehaviour
 {
+	const string TOUCHPAD = "Touchpad";
+	const float MIN_ANGLE_Y = -40f;
+	const float MAX_ANGLE_Y = 60f;
+
 	public float mouseSensitivity = 1f;
 	public float mouseSensitivityAIM = 0.5f;
-	public string touchpadName = "Touchpad";
 
 	/// <summary>Yaw in degrees (around the vertical axis).</summary>
 	[HideInInspector] public float camAngleX;
-	/// <summary>Pitch in degrees, kept between minAngleY and maxAngleY.</summary>
-	[HideInInspector] public float camAngleY;
-	public float minAngleY = -40f;
-	public float maxAngleY = 60f;
+	float camAngleY;
 
 	public bool aimIsRightSide = true;
-	public float followSpeed = 12f;
 
 	PlayerBase player;
 
@@ -38,11 +38,11 @@ public class CameraBehaviour : MonoBehaviour
 		if (Engine.UI.rotation.isActiveAndEnabled)
 		{
 			float sensitivity = player.aim ? mouseSensitivityAIM : mouseSensitivity;
-			camAngleX += TCKInput.GetAxis(touchpadName, EAxisType.Horizontal) * sensitivity;
-			camAngleY -= TCKInput.GetAxis(touchpadName, EAxisType.Vertical) * sensitivity;
+			camAngleX += TCKInput.GetAxis(TOUCHPAD, EAxisType.Horizontal) * sensitivity;
+			camAngleY -= TCKInput.GetAxis(TOUCHPAD, EAxisType.Vertical) * sensitivity;
 		}
 		camAngleX = Mathf.Repeat(camAngleX, 360f);
-		camAngleY = Mathf.Clamp(camAngleY, minAngleY, maxAngleY);
+		camAngleY = Mathf.Clamp(camAngleY, MIN_ANGLE_Y, MAX_ANGLE_Y);
 
 		Vector3 pivot = player.camPivot[player.aim ? 1 : 0].position;
 		if (player.aim && !aimIsRightSide)
@@ -54,7 +54,9 @@ public class CameraBehaviour : MonoBehaviour
 		}
 
 		Transform rig = player.cameraParent;
-		rig.position = Vector3.Lerp(rig.position, pivot, followSpeed * Time.deltaTime);
+		rig.position = Vector3.Lerp(rig.position, pivot, 12f * Time.deltaTime);
 		rig.rotation = Quaternion.Euler(camAngleY, camAngleX, 0f);
+		player.cam.position = rig.position;
+		player.cam.rotation = rig.rotation;
 	}
 }

@@ -1,4 +1,6 @@
-/// <summary>A car's parts (see VehicleComponents).</summary>
-public class CarComponents : VehicleComponents
+using UnityEngine;
+
+/// <summary>A car's parts; VehicleBase switches them off when the car blows up.</summary>
+public class CarComponents : MonoBehaviour
 {
 }

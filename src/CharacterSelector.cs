@@ -10,7 +10,7 @@ public class CharacterSelector : MonoBehaviour {
     public Button button;
     public Text text;
 
-    private void Start()
+    private void OnEnable()
     {
         CheckPlayerHero();
     }

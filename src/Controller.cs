@@ -8,6 +8,8 @@ using UnityEngine;
 [DefaultExecutionOrder(-100)]
 public class Controller : MonoBehaviour
 {
+	const string JOYSTICK = "Joystick";
+
 	/// <summary>OnShotButton: the player aims while the Shot button is held. WhileShooting: the
 	/// player aims only while a weapon is shooting or reloading.</summary>
 	public enum AimMode
@@ -17,14 +19,13 @@ public class Controller : MonoBehaviour
 	}
 
 	public AimMode aimMode = AimMode.OnShotButton;
-	public string joystickName = "Joystick";
 
 	[HideInInspector] public float xAxis;
 	[HideInInspector] public float yAxis;
 
 	void Update()
 	{
-		xAxis = TCKInput.GetAxis(joystickName, EAxisType.Horizontal);
-		yAxis = TCKInput.GetAxis(joystickName, EAxisType.Vertical);
+		xAxis = TCKInput.GetAxis(JOYSTICK, EAxisType.Horizontal);
+		yAxis = TCKInput.GetAxis(JOYSTICK, EAxisType.Vertical);
 	}
 }

@@ -33,13 +33,14 @@ public class DialogSystem : MonoBehaviour {
             AppMetrica.Instance.ReportEvent("[Первая сессия]Закончил диалог " + numDialog);
             Debug.Log("[Первая сессия]Закончил диалог " + numDialog);
         }
-        else if (i == frases.Count - 1)
-        {
-            textNext.SetActive(false);
-            textEnd.SetActive(true);
-        }
         else
         {
+            // The last phrase is shown with the end text in place of the next one.
+            if (i == frases.Count - 1)
+            {
+                textNext.SetActive(false);
+                textEnd.SetActive(true);
+            }
             // Hides every phrase before showing the current one so only one is visible.
             foreach (var frase in frases)
             {

@@ -1,25 +1,23 @@
-using GameEngine;
 using UnityEngine;
 
 /// <summary>
 /// Getting the player in and out of vehicles. The HUD's vehicle button (UI.inVehicle) shows while
-/// a free vehicle is within reach, or while the player drives. Getting in puts the player on the
-/// seat of the nearest free vehicle (parented to it, on-foot control frozen, body collider off),
-/// hands the vehicle the player's stick and shows the in-vehicle HUD (PlayerBase.inVehicle).
-/// Getting out (the button again), FallFromVehicle, or the player coming loose from the vehicle
-/// undo it (PlayerBase.OutVehicle). While the player drives, the vehicle's fuel falls with the
-/// throttle used and Game.vehicleFuel follows it; an empty tank asks for the fuel offer.
+/// a free vehicle is within reach, or while the player drives. Getting in puts the player in the
+/// nearest free vehicle (parented to it, on-foot control frozen, body collider off), hands the
+/// vehicle the player's stick and shows the in-vehicle HUD (PlayerBase.inVehicle). Getting out
+/// (the button again), FallFromVehicle, or the player coming loose from the vehicle undo it
+/// (PlayerBase.OutVehicle). While the player drives, the vehicle's fuel falls with the throttle
+/// used and Game.vehicleFuel follows it; an empty tank asks for the fuel offer.
 /// Switched off when the player dies.
 /// </summary>
 public class DriveVehicle : MonoBehaviour
 {
-	public float reach = 4f;
+	const float REACH = 4f;
 	/// <summary>Fuel (0..100) used per second at full throttle.</summary>
-	public float fuelPerSecond = 0.5f;
+	const float FUEL_PER_SECOND = 0.5f;
 
 	PlayerBase player;
 	VehicleBase vehicle;
-	bool buttonShown = true;
 
 	void Awake()
 	{
@@ -28,8 +26,8 @@ public class DriveVehicle : MonoBehaviour
 
 	void Update()
 	{
-		// Thrown off (or the vehicle gone) without getting out.
-		if ((object)vehicle != null && (vehicle == null || transform.parent != vehicle.transform))
+		// Thrown off the vehicle (DieInBike) without getting out.
+		if (vehicle != null && transform.parent != vehicle.transform)
 		{
 			FallFromVehicle();
 		}
@@ -39,7 +37,12 @@ public class DriveVehicle : MonoBehaviour
 			UseFuel();
 		}
 
-		ShowButton(vehicle != null || NearestFreeVehicle() != null);
+		GameObject button = GameControl.manager.getInVehicle.gameObject;
+		bool show = vehicle != null || NearestFreeVehicle() != null;
+		if (button.activeSelf != show)
+		{
+			button.SetActive(show);
+		}
 	}
 
 	/// <summary>The HUD button: gets in the nearest free vehicle, or out of the current one.</summary>
@@ -52,7 +55,9 @@ public class DriveVehicle : MonoBehaviour
 
 		if (vehicle != null)
 		{
-			GetOut();
+			Vector3 exit = vehicle.transform.position - vehicle.transform.right * 2f;
+			FallFromVehicle();
+			transform.position = exit;
 		}
 		else
 		{
@@ -64,21 +69,35 @@ public class DriveVehicle : MonoBehaviour
 	/// the player is in no vehicle.</summary>
 	public void FallFromVehicle()
 	{
-		Leave();
+		if ((object)vehicle == null)
+		{
+			return;
+		}
+
+		if (vehicle != null)
+		{
+			vehicle.PlayerDriver = null;
+			vehicle.GetComponent<VehicleControlBase>().driver = null;
+		}
+		vehicle = null;
+		player.currentVehicle = null;
+
+		transform.SetParent(null);
+		player.rb.isKinematic = false;
+		player.bodyCollider.enabled = true;
+		player.freezeController = false;
+
+		player.OutVehicle();
 	}
 
 	VehicleBase NearestFreeVehicle()
 	{
 		VehicleBase nearest = null;
-		float best = reach;
+		float best = REACH;
 		foreach (VehicleBase v in FindObjectsOfType<VehicleBase>())
 		{
-			if (v.dead || !v.enabled || v.PlayerDriver != null || v.NPCDriver != null)
-			{
-				continue;
-			}
 			float distance = Vector3.Distance(transform.position, v.transform.position);
-			if (distance <= best)
+			if (!v.dead && v.PlayerDriver == null && distance <= best)
 			{
 				best = distance;
 				nearest = v;
@@ -89,23 +108,19 @@ public class DriveVehicle : MonoBehaviour
 
 	void GetIn(VehicleBase target)
 	{
-		if (target == null || player.dead || player.isRagdoll)
+		if (target == null)
 		{
 			return;
 		}
 
-		player.navAgentActive = false;
-		player.nav.enabled = false;
 		player.rb.velocity = Vector3.zero;
 		player.rb.isKinematic = true;
 		player.bodyCollider.enabled = false;
 		player.freezeController = true;
 
-		VehicleComponents parts = target.GetComponent<VehicleComponents>();
-		Transform seat = parts != null && parts.seat != null ? parts.seat : target.transform;
 		transform.SetParent(target.transform);
-		transform.position = seat.position;
-		transform.rotation = seat.rotation;
+		transform.position = target.transform.position;
+		transform.rotation = target.transform.rotation;
 
 		vehicle = target;
 		player.currentVehicle = target;
@@ -113,77 +128,19 @@ public class DriveVehicle : MonoBehaviour
 		target.GetComponent<VehicleControlBase>().driver = player.controller;
 
 		player.inVehicle();
-
-		Game.vehicleFuel = target.fuel;
-		if (target.fuel <= 0f)
-		{
-			Game.isNullFuel = true;
-		}
-	}
-
-	void GetOut()
-	{
-		VehicleComponents parts = vehicle.GetComponent<VehicleComponents>();
-		Vector3 exit = parts != null && parts.exitPoint != null
-			? parts.exitPoint.position
-			: vehicle.transform.position - vehicle.transform.right * 2f;
-		Leave();
-		transform.position = exit;
-	}
-
-	void Leave()
-	{
-		if ((object)vehicle == null)
-		{
-			return;
-		}
-
-		if (vehicle != null)
-		{
-			vehicle.PlayerDriver = null;
-			VehicleControlBase control = vehicle.GetComponent<VehicleControlBase>();
-			if (control != null)
-			{
-				control.driver = null;
-			}
-		}
-		vehicle = null;
-		player.currentVehicle = null;
-
-		transform.SetParent(null);
-		transform.rotation = Quaternion.Euler(0f, transform.eulerAngles.y, 0f);
-
-		// A ragdoll keeps its own setup; RagdoolDisable gives the body back later.
-		if (!player.isRagdoll)
-		{
-			player.rb.isKinematic = false;
-			player.bodyCollider.enabled = true;
-			player.freezeController = false;
-		}
-
-		player.OutVehicle();
 	}
 
 	void UseFuel()
 	{
 		if (vehicle.fuel > 0f)
 		{
-			VehicleControlBase control = vehicle.GetComponent<VehicleControlBase>();
-			vehicle.fuel = Mathf.Max(0f, vehicle.fuel - fuelPerSecond * Mathf.Abs(control.throttle) * Time.deltaTime);
+			float throttle = vehicle.GetComponent<VehicleControlBase>().throttle;
+			vehicle.fuel = Mathf.Max(0f, vehicle.fuel - FUEL_PER_SECOND * Mathf.Abs(throttle) * Time.deltaTime);
 			if (vehicle.fuel <= 0f)
 			{
 				Game.isNullFuel = true;
 			}
 		}
 		Game.vehicleFuel = vehicle.fuel;
-	}
-
-	void ShowButton(bool value)
-	{
-		if (buttonShown != value)
-		{
-			buttonShown = value;
-			GameControl.manager.getInVehicle.gameObject.SetActive(value);
-		}
 	}
 }

@@ -1,4 +1,3 @@
-using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -21,20 +20,9 @@ public class LoadConfigs : MonoBehaviour
 			return;
 		}
 		string xml = Resources.Load<TextAsset>(FILE).text;
-
-		// The parsers read numbers in the current culture; the file writes them with a point.
-		CultureInfo culture = CultureInfo.CurrentCulture;
-		CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
-		try
-		{
-			WeaponBalanceParser.Load(xml);
-			ModeDataSurvival.Load(xml);
-			ModeDataRampage.Load(xml);
-		}
-		finally
-		{
-			CultureInfo.CurrentCulture = culture;
-		}
+		WeaponBalanceParser.Load(xml);
+		ModeDataSurvival.Load(xml);
+		ModeDataRampage.Load(xml);
 		loaded = true;
 	}
 }

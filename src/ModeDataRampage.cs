@@ -33,6 +33,7 @@ public class ModeDataRampage : MonoBehaviour {
 					reward.count = int.Parse(bonusNodes[i].Attributes.GetNamedItem("value").Value);
 					rampageInfo.bonuses.Add(reward);
 				}
+				rampages.Add(rampageInfo);
 			}
 		}
 	}

@@ -412,6 +412,7 @@ public class ModeRampage : MonoBehaviour
 	{
         GameEngine.Engine.UI.OpenAlertPanel();
         isAttackAlert = true;
+        currentAttackEnemyCount = 0;
 
         // The upper bound is exclusive, so a raid has 1 to 3 enemies.
         attackCountEnemy = Random.Range(1, maxRandomEnemyCount);        

@@ -41,6 +41,7 @@ public class ModeSurvival : GameModes
 
     void OnEnable()
     {
+        Engine.Events.Trigger += OnTrigger;
         // With playerId 1, play starts at wave 7 and the record is set to at least 7.
         if (PlayerPrefs.GetInt("playerId") == 1)
         {
@@ -61,8 +62,6 @@ public class ModeSurvival : GameModes
 
     void OnDisable()
     {
-        // OnTrigger is only ever removed in this class; something else has to subscribe it for
-        // StartGame to start waves.
         Engine.Events.Trigger -= OnTrigger;
     }
      

@@ -129,12 +129,8 @@ public class SceneMovieData : MonoBehaviour
 		{
 			this.camera.position = this.cameras.startPoint.position;
 			this.camera.rotation = this.cameras.startPoint.rotation;
-			// With no end point the status is left as it was, so a still shot stays still only if
-			// the previous status was Stay.
-			if (this.cameras.endPoint)
-			{
-				this.cameraStatus = CameraStatus.Move;
-			}
+			// With no end point the shot stays still.
+			this.cameraStatus = this.cameras.endPoint ? CameraStatus.Move : CameraStatus.Stay;
 		}
 	}
 

@@ -24,21 +24,15 @@ public static class SettingsManager
 		public float difficulty = 1f;
 	}
 
-	private static Settings current;
-
 	/// <summary>
-	/// Read from PlayerPrefs on first use; defaults when nothing was saved.
+	/// The stored settings; defaults when nothing was saved.
 	/// </summary>
 	public static Settings settings
 	{
 		get
 		{
-			if (current == null)
-			{
-				string json = PlayerPrefs.GetString(KEY, string.Empty);
-				current = json == string.Empty ? new Settings() : JsonUtility.FromJson<Settings>(json);
-			}
-			return current;
+			string json = PlayerPrefs.GetString(KEY, string.Empty);
+			return json == string.Empty ? new Settings() : JsonUtility.FromJson<Settings>(json);
 		}
 	}
 
@@ -50,14 +44,5 @@ public static class SettingsManager
 	public static float difficultyFactor()
 	{
 		return settings.difficulty;
-	}
-
-	/// <summary>
-	/// Stores the current settings for the next session.
-	/// </summary>
-	public static void Save()
-	{
-		PlayerPrefs.SetString(KEY, JsonUtility.ToJson(settings));
-		PlayerPrefs.Save();
 	}
 }

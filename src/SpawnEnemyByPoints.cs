@@ -144,6 +144,7 @@ public class SpawnEnemyByPoints : MonoBehaviour
     void OnEnemyDeath(NPCBase value){
         enemyCount--;
         if(enemyCount <= 0){
+            isStart = false;
             modeRampage.ActivatePoints();
             Engine.Events.Trigger -= OnTrigger;
             Engine.Events.EnemyDeath -= OnEnemyDeath;

@@ -11,6 +11,14 @@ using UnityEngine;
 /// </summary>
 public class WeaponBase : MonoBehaviour
 {
+	const float RANGE = 100f;
+	const float HIT_FORCE = 2f;
+	const float MELEE_REACH = 1.2f;
+	const float MELEE_RADIUS = 0.8f;
+	const float THROW_SPEED = 15f;
+	const float FUSE_TIME = 2f;
+	const float EXPLOSION_FORCE = 10f;
+
 	public WeaponID id;
 	public Types.WeaponType type;
 
@@ -21,24 +29,12 @@ public class WeaponBase : MonoBehaviour
 	/// <summary>Rounds in reserve (for a grenade: grenades besides the one in hand).</summary>
 	public int reloadBullets;
 
-	[Header("Shooting")]
 	/// <summary>Shots (or swings, or throws) per second.</summary>
 	public float fireRate = 5f;
 	public float reloadTime = 1.5f;
-	public float range = 100f;
-	public float hitForce = 2f;
-
-	[Header("Melee")]
-	public float meleeReach = 1.2f;
-	public float meleeRadius = 0.8f;
-
-	[Header("Grenade")]
-	public float throwSpeed = 15f;
-	public float fuseTime = 2f;
+	/// <summary>A grenade's blast radius.</summary>
 	public float explosionRadius = 5f;
-	public float explosionForce = 10f;
 
-	[Header("Hands (IK targets)")]
 	public Transform leftHand;
 	public Transform rightHand;
 	public bool usingLeftHand = true;
@@ -314,7 +310,7 @@ public class WeaponBase : MonoBehaviour
 
 		Vector3 origin = pB != null ? pB.aimHelper.position : transform.position;
 		Vector3 direction = AimDirection().normalized;
-		float distanceLeft = range;
+		float distanceLeft = RANGE;
 		int mask = 1 << Engine.LAYER_SHOOTABLE;
 		RaycastHit hit;
 
@@ -332,7 +328,7 @@ public class WeaponBase : MonoBehaviour
 			IDamagable target = hit.collider.GetComponentInParent<IDamagable>();
 			if (target != null)
 			{
-				target.Damage(Damage(), Source(), DamageTypes.Weapon, hit.point, hitForce);
+				target.Damage(Damage(), Source(), DamageTypes.Weapon, hit.point, HIT_FORCE);
 			}
 			break;
 		}
@@ -353,10 +349,10 @@ public class WeaponBase : MonoBehaviour
 	void MeleeHit()
 	{
 		Transform source = Source();
-		Vector3 center = source.position + Vector3.up * 1.2f + source.forward * meleeReach;
+		Vector3 center = source.position + Vector3.up * 1.2f + source.forward * MELEE_REACH;
 		HashSet<IDamagable> hitTargets = new HashSet<IDamagable>();
 
-		foreach (Collider c in Physics.OverlapSphere(center, meleeRadius, 1 << Engine.LAYER_SHOOTABLE))
+		foreach (Collider c in Physics.OverlapSphere(center, MELEE_RADIUS, 1 << Engine.LAYER_SHOOTABLE))
 		{
 			if (IsShooter(c))
 			{
@@ -365,7 +361,7 @@ public class WeaponBase : MonoBehaviour
 			IDamagable target = c.GetComponentInParent<IDamagable>();
 			if (target != null && hitTargets.Add(target))
 			{
-				target.Damage(Damage(), source, DamageTypes.Weapon, Vector3.zero, hitForce);
+				target.Damage(Damage(), source, DamageTypes.Weapon, Vector3.zero, HIT_FORCE);
 			}
 		}
 	}
@@ -373,7 +369,7 @@ public class WeaponBase : MonoBehaviour
 	//---------------------------------------------------------------- grenade
 
 	/// <summary>One grenade leaves the hand as a copy that flies along the aim and explodes after
-	/// fuseTime. The next grenade comes from the reserve; with none left the player moves on to
+	/// FUSE_TIME. The next grenade comes from the reserve; with none left the player moves on to
 	/// the next weapon.</summary>
 	void Throw()
 	{
@@ -383,8 +379,8 @@ public class WeaponBase : MonoBehaviour
 		grenade.thrown = true;
 		grenade.thrower = Source();
 		grenade.pB = null;
-		grenade.flightVelocity = (AimDirection().normalized + Vector3.up * 0.3f).normalized * throwSpeed;
-		grenade.explodeTime = Time.time + fuseTime;
+		grenade.flightVelocity = (AimDirection().normalized + Vector3.up * 0.3f).normalized * THROW_SPEED;
+		grenade.explodeTime = Time.time + FUSE_TIME;
 		grenade.ToggleRenderer(true);
 
 		TakeFromReserve();
@@ -445,7 +441,7 @@ public class WeaponBase : MonoBehaviour
 			IDamagable target = c.GetComponentInParent<IDamagable>();
 			if (target != null && hitTargets.Add(target))
 			{
-				target.Damage(Damage(), transform, DamageTypes.Explosion, transform.position, explosionForce);
+				target.Damage(Damage(), transform, DamageTypes.Explosion, transform.position, EXPLOSION_FORCE);
 			}
 		}
 		Destroy(gameObject);

@@ -227,8 +227,7 @@ namespace GameEngine {//Status class to hold game status and most of the coins r
 
 		public void ShowRewardedAd()
 		{
-			// Without a connection the ad is never requested, and timeScale is left as the caller
-			// set it.
+			// Without a connection the ad is never requested; the no-internet scene pauses the game.
 			if (!ADManager.InternetAvailable(false)) {
 				ADManager.ShowNOInternetConnectionON();
 				return;

@@ -171,6 +171,10 @@ namespace DraveLio
 
         public static void Initialize()
         {
+            if (instance != null)
+            {
+                return;
+            }
             GameObject go = new GameObject("ADManager");
             // Survives scene loads so ad callbacks and timing analytics continue across scenes.
             DontDestroyOnLoad(go);

@@ -52,6 +52,7 @@ namespace GameEngine
             playerId = PlayerPrefs.GetInt("playerId");
             // The key is per player, e.g. player 2 reads "isSecondLoadWeapon2".
             isSecondLoadWeapon = PlayerPrefsUtility.GetBool("isSecondLoadWeapon" + playerId.ToString(), false);
+            DraveLio.ADManager.Initialize();
         }
     }
 }

@@ -484,8 +484,8 @@ namespace GameEngine
 		
 		public void GetAmmo()
 		{
-			Engine.Status.OfferLowAmmo();
 			CloseAmmoOffer(true);
+			Engine.Status.OfferLowAmmo();
 		}
 	}
 }

@@ -44,7 +44,6 @@ namespace UnityEngine
 			if (echo) Console.Error.WriteLine(line);
 		}
 		public static void Log(object message) => Write(message?.ToString());
-		public static void LogWarning(object message) => Write("Warning: " + message);
 		public static void LogError(object message) => Write("Error: " + message);
 		public static void LogException(Exception e)
 		{
@@ -90,8 +89,6 @@ namespace UnityEngine
 		public static float GetFloat(string key, float defaultValue = 0f) => Values.TryGetValue(key, out object v) && v is float f ? f : defaultValue;
 		public static string GetString(string key, string defaultValue = "") => Values.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
 		public static bool HasKey(string key) => Values.ContainsKey(key);
-		public static void DeleteKey(string key) { Values.Remove(key); Save(); }
-		public static void DeleteAll() { Values.Clear(); Save(); }
 		public static void Save()
 		{
 			Directory.CreateDirectory(System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(path)));
@@ -166,18 +163,16 @@ namespace UnityEngine
 		public TextAsset(string text) { this.text = text; }
 	}
 
-	public class Texture : Object { public int width, height; }
-	public class Texture2D : Texture { }
+	public class Texture : Object { }
 
 	public class Sprite : Object
 	{
-		public Texture2D texture;
 	}
 
 	/// <summary>Assets the host registered by path; else the text files of the Resources folder beside the program; else blank art.</summary>
 	public static class Resources
 	{
-		static readonly Type[] art = { typeof(Sprite), typeof(Texture), typeof(Texture2D) };
+		static readonly Type[] art = { typeof(Sprite), typeof(Texture) };
 		static readonly List<Func<Type, Object>> artMakers = new List<Func<Type, Object>>();
 		static readonly Dictionary<string, Object> blanks = new Dictionary<string, Object>();
 
@@ -229,25 +224,13 @@ namespace UnityEngine
 		internal static void ResetState() => internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 	}
 
-	public static class Screen
-	{
-		public static int width = 1280, height = 720;
-	}
-
 	public class Camera : Behaviour
 	{
-		public float fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f;
+		public float farClipPlane = 1000f;
 
 		/// <summary>The first enabled camera tagged MainCamera.</summary>
 		public static Camera main => Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.CompareTag("MainCamera"));
 
-		/// <summary>A pinhole projection of the camera's view onto the screen, in pixels.</summary>
-		public Vector3 WorldToScreenPoint(Vector3 p)
-		{
-			Vector3 l = transform.InverseTransformDirection(p - transform.position);
-			float f = Screen.height * 0.5f / Mathf.Sin(fieldOfView * 0.5f * Mathf.Deg2Rad) * Mathf.Cos(fieldOfView * 0.5f * Mathf.Deg2Rad);
-			return l.z == 0 ? new Vector3(Screen.width / 2f, Screen.height / 2f, 0) : new Vector3(Screen.width / 2f + l.x / l.z * f, Screen.height / 2f + l.y / l.z * f, l.z);
-		}
 	}
 }
 
@@ -270,8 +253,6 @@ namespace UnityEngine.SceneManagement
 	public class AsyncOperation : YieldInstruction
 	{
 		public bool isDone { get; internal set; }
-		public float progress => isDone ? 1f : 0f;
-		public bool allowSceneActivation = true;
 	}
 
 	/// <summary>Keeps what was loaded; a scene the host registered is built by its builder, others load empty.</summary>
@@ -281,7 +262,6 @@ namespace UnityEngine.SceneManagement
 		public static int sceneCount => loaded.Count;
 		public static Scene GetSceneAt(int index) => loaded[index];
 		public static Scene GetActiveScene() => loaded.Count > 0 ? loaded[0] : default;
-		public static Scene GetSceneByName(string name) => loaded.FirstOrDefault(s => s.name == name);
 
 		public static void LoadScene(string name, LoadSceneMode mode = LoadSceneMode.Single) => LoadSceneAsync(name, mode);
 		public static void LoadScene(int index, LoadSceneMode mode = LoadSceneMode.Single) => LoadSceneAsync(index, mode);

@@ -17,8 +17,6 @@ namespace UnityEngine
 		public static float unscaledTime { get; internal set; }
 		public static float unscaledDeltaTime { get; internal set; }
 		public static float realtimeSinceStartup { get; internal set; }
-		public static float timeSinceLevelLoad => time - Loop.levelLoadTime;
-		public static float fixedDeltaTime { get; set; } = 0.02f;
 		public static int frameCount { get; internal set; }
 		public static float timeScale { get; set; } = 1f;
 	}
@@ -31,20 +29,12 @@ namespace UnityEngine
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
 
-	public sealed class WaitForSecondsRealtime : YieldInstruction
-	{
-		internal readonly float seconds;
-		public WaitForSecondsRealtime(float seconds) { this.seconds = seconds; }
-	}
-
-	public sealed class WaitForEndOfFrame : YieldInstruction { }
-
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal readonly MonoBehaviour owner;
 		internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
-		internal bool stopped, done, atEndOfFrame;
-		internal float resumeAt, resumeAtRealtime;
+		internal bool stopped, done;
+		internal float resumeAt;
 		internal int resumeFrame;
 		internal Coroutine waitFor;
 
@@ -235,14 +225,13 @@ namespace UnityEngine
 			Physics.Step(Time.deltaTime);
 			Call("Update");
 			RunInvokes();
-			RunCoroutines(false);
+			RunCoroutines();
 			foreach (GameObject go in sceneObjects.ToArray())
 				if (go && go.activeInHierarchy)
 					foreach (Component c in go.components.ToArray())
 						if (!c.destroyed && c.Ticking)
 							try { c.EngineTick(Time.deltaTime); } catch (Exception e) { Debug.LogException(e); }
 			Call("LateUpdate");
-			RunCoroutines(true);
 
 			foreach (var d in destroys.Where(d => d.at <= Time.time).ToList())
 			{
@@ -281,13 +270,12 @@ namespace UnityEngine
 			return co;
 		}
 
-		static void RunCoroutines(bool endOfFrameOnly)
+		static void RunCoroutines()
 		{
 			foreach (Coroutine co in coroutines.ToList())
 			{
 				if (co.stopped || co.owner.destroyed) { co.done = true; }
-				else if (co.waitFor != null ? co.waitFor.done : endOfFrameOnly == co.atEndOfFrame && Time.frameCount >= co.resumeFrame
-					&& Time.time >= co.resumeAt && Time.unscaledTime >= co.resumeAtRealtime)
+				else if (co.waitFor != null ? co.waitFor.done : Time.frameCount >= co.resumeFrame && Time.time >= co.resumeAt)
 					Advance(co);
 				if (co.done) { coroutines.Remove(co); co.owner.coroutines.Remove(co); }
 			}
@@ -296,8 +284,7 @@ namespace UnityEngine
 		static void Advance(Coroutine co)
 		{
 			co.waitFor = null;
-			co.resumeAt = co.resumeAtRealtime = 0;
-			co.atEndOfFrame = false;
+			co.resumeAt = 0;
 			co.resumeFrame = Time.frameCount + 1;
 			while (co.stack.Count > 0 && !co.stopped)
 			{
@@ -310,8 +297,6 @@ namespace UnityEngine
 				{
 					case IEnumerator nested: co.stack.Push(nested); continue;
 					case WaitForSeconds w: co.resumeAt = Time.time + w.seconds; break;
-					case WaitForSecondsRealtime w: co.resumeAtRealtime = Time.unscaledTime + w.seconds; break;
-					case WaitForEndOfFrame _: co.atEndOfFrame = true; co.resumeFrame = Time.frameCount; break;
 					case Coroutine other: co.waitFor = other; break;
 				}
 				return;

@@ -13,8 +13,6 @@ namespace UnityEngine
 		public float magnitude => (float)Math.Sqrt(x * x + y * y);
 		public float sqrMagnitude => x * x + y * y;
 		public Vector2 normalized { get { float m = magnitude; return m > 1e-5f ? new Vector2(x / m, y / m) : zero; } }
-		public static float Distance(Vector2 a, Vector2 b) => (a - b).magnitude;
-		public static Vector2 Lerp(Vector2 a, Vector2 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
 		public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
 		public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
 		public static Vector2 operator -(Vector2 a) => new Vector2(-a.x, -a.y);
@@ -45,9 +43,7 @@ namespace UnityEngine
 		public static Vector3 up => new Vector3(0, 1, 0);
 		public static Vector3 down => new Vector3(0, -1, 0);
 		public static Vector3 forward => new Vector3(0, 0, 1);
-		public static Vector3 back => new Vector3(0, 0, -1);
 		public static Vector3 right => new Vector3(1, 0, 0);
-		public static Vector3 left => new Vector3(-1, 0, 0);
 		public float magnitude => (float)Math.Sqrt(x * x + y * y + z * z);
 		public float sqrMagnitude => x * x + y * y + z * z;
 		public Vector3 normalized => Normalize(this);
@@ -60,8 +56,6 @@ namespace UnityEngine
 		public static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
 		public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
 		public static Vector3 Slerp(Vector3 a, Vector3 b, float t) => Lerp(a, b, t);
-		public static Vector3 Project(Vector3 v, Vector3 n) { float d = Dot(n, n); return d < 1e-10f ? zero : n * (Dot(v, n) / d); }
-		public static Vector3 ProjectOnPlane(Vector3 v, Vector3 n) => v - Project(v, n);
 		public static float Angle(Vector3 a, Vector3 b)
 		{
 			float d = (float)Math.Sqrt(a.sqrMagnitude * b.sqrMagnitude);
@@ -73,7 +67,6 @@ namespace UnityEngine
 			float m = d.magnitude;
 			return m <= maxDelta || m < 1e-6f ? target : current + d / m * maxDelta;
 		}
-		public static Vector3 ClampMagnitude(Vector3 v, float max) => v.sqrMagnitude > max * max ? v.normalized * max : v;
 		public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
 		public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
 		public static Vector3 operator -(Vector3 a) => new Vector3(-a.x, -a.y, -a.z);
@@ -199,14 +192,8 @@ namespace UnityEngine
 		public float r, g, b, a;
 		public Color(float r, float g, float b, float a = 1f) { this.r = r; this.g = g; this.b = b; this.a = a; }
 		public static Color white => new Color(1, 1, 1, 1);
-		public static Color black => new Color(0, 0, 0, 1);
 		public static Color red => new Color(1, 0, 0, 1);
-		public static Color green => new Color(0, 1, 0, 1);
-		public static Color blue => new Color(0, 0, 1, 1);
-		public static Color yellow => new Color(1, 0.92f, 0.016f, 1);
 		public static Color gray => new Color(0.5f, 0.5f, 0.5f, 1);
-		public static Color grey => gray;
-		public static Color clear => new Color(0, 0, 0, 0);
 		public static Color Lerp(Color x, Color y, float t)
 		{
 			t = Mathf.Clamp01(t);
@@ -237,7 +224,6 @@ namespace UnityEngine
 		Vector3 dir;
 		public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; dir = direction.normalized; }
 		public Vector3 direction { get => dir; set => dir = value.normalized; }
-		public Vector3 GetPoint(float distance) => origin + dir * distance;
 	}
 
 	public struct Rect
@@ -252,15 +238,10 @@ namespace UnityEngine
 		public const float PI = (float)Math.PI;
 		public const float Deg2Rad = PI / 180f;
 		public const float Rad2Deg = 180f / PI;
-		public const float Infinity = float.PositiveInfinity;
-		public const float Epsilon = float.Epsilon;
 		public static float Abs(float v) => Math.Abs(v);
 		public static int Abs(int v) => Math.Abs(v);
 		public static float Sin(float v) => (float)Math.Sin(v);
 		public static float Cos(float v) => (float)Math.Cos(v);
-		public static float Atan2(float y, float x) => (float)Math.Atan2(y, x);
-		public static float Sqrt(float v) => (float)Math.Sqrt(v);
-		public static float Pow(float v, float p) => (float)Math.Pow(v, p);
 		public static float Sign(float v) => v >= 0 ? 1f : -1f;
 		public static float Min(float a, float b) => a < b ? a : b;
 		public static int Min(int a, int b) => a < b ? a : b;
@@ -268,28 +249,21 @@ namespace UnityEngine
 		public static int Max(int a, int b) => a > b ? a : b;
 		/// <summary>Rounds half to even, as the engine does.</summary>
 		public static float Round(float v) => (float)Math.Round(v);
-		public static int RoundToInt(float v) => (int)Math.Round(v);
 		public static float Floor(float v) => (float)Math.Floor(v);
-		public static int FloorToInt(float v) => (int)Math.Floor(v);
 		public static float Ceil(float v) => (float)Math.Ceiling(v);
 		public static int CeilToInt(float v) => (int)Math.Ceiling(v);
 		public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
 		public static int Clamp(int v, int min, int max) => v < min ? min : v > max ? max : v;
 		public static float Clamp01(float v) => Clamp(v, 0f, 1f);
 		public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
-		public static float LerpAngle(float a, float b, float t) => a + DeltaAngle(a, b) * Clamp01(t);
-		public static float InverseLerp(float a, float b, float v) => a != b ? Clamp01((v - a) / (b - a)) : 0f;
-		public static float MoveTowards(float c, float t, float d) => Math.Abs(t - c) <= d ? t : c + Sign(t - c) * d;
 		public static float Repeat(float t, float length) => Clamp(t - Floor(t / length) * length, 0f, length);
-		public static float DeltaAngle(float a, float b) { float d = Repeat(b - a, 360f); return d > 180f ? d - 360f : d; }
-		public static bool Approximately(float a, float b) => Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), 1e-6f);
+		public static float MoveTowards(float c, float t, float d) => Math.Abs(t - c) <= d ? t : c + Sign(t - c) * d;
 	}
 
 	public static class Random
 	{
 		static System.Random rng = new System.Random();
 		internal static void ResetState() { rng = new System.Random(); }
-		public static void InitState(int seed) { rng = new System.Random(seed); }
 		/// <summary>Floats: min and max both inclusive.</summary>
 		public static float Range(float min, float max) => min + (float)rng.NextDouble() * (max - min);
 		/// <summary>Ints: max exclusive; min when the range is empty.</summary>
@@ -307,9 +281,5 @@ namespace UnityEngine
 			}
 		}
 		public static Vector3 insideUnitSphere => onUnitSphere * (float)Math.Pow(value, 1.0 / 3.0);
-		public static Vector2 insideUnitCircle
-		{
-			get { float a = Range(0f, 2 * Mathf.PI), r = (float)Math.Sqrt(value); return new Vector2(Mathf.Cos(a) * r, Mathf.Sin(a) * r); }
-		}
 	}
 }

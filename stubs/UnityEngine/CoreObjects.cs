@@ -12,7 +12,6 @@ using UnityEngine.SceneManagement;
 namespace UnityEngine
 {
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-	public enum Space { World, Self }
 
 	public class Object
 	{
@@ -22,7 +21,6 @@ namespace UnityEngine
 		string objectName;
 
 		public virtual string name { get => objectName ?? GetType().Name; set => objectName = value; }
-		public int GetInstanceID() => id;
 		public override string ToString() => name + " (" + GetType().Name + ")";
 
 		internal static bool IsAlive(Object o) => !ReferenceEquals(o, null) && !o.destroyed;
@@ -52,7 +50,6 @@ namespace UnityEngine
 		{
 			if (IsAlive(obj)) Loop.ScheduleDestroy(obj, t);
 		}
-		public static void DestroyImmediate(Object obj) { if (IsAlive(obj)) Loop.DestroyNow(obj); }
 		public static void DontDestroyOnLoad(Object target)
 		{
 			GameObject go = target as GameObject ?? (target as Component)?.gameObject;
@@ -78,7 +75,6 @@ namespace UnityEngine
 
 	public class ScriptableObject : Object
 	{
-		public static T CreateInstance<T>() where T : ScriptableObject, new() => new T();
 	}
 
 	public class GameObject : Object
@@ -169,15 +165,8 @@ namespace UnityEngine
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
 		public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			foreach (Transform t in transform.SelfAndDescendants().ToArray())
-				if (t.gameObject.activeInHierarchy) t.gameObject.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-		}
 
-		public static GameObject Find(string name) => Loop.sceneObjects.FirstOrDefault(g => g && g.activeInHierarchy && g.name == name);
 		public static GameObject FindGameObjectWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
-		public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
 		public static GameObject[] FindGameObjectsWithTag(string tag)
 			=> Loop.sceneObjects.Where(g => g && g.activeInHierarchy && g.tag == tag).ToArray();
 	}
@@ -197,8 +186,6 @@ namespace UnityEngine
 		public T GetComponentInParent<T>() => gameObject.GetComponentInParent<T>();
 		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
 			=> gameObject.SendMessage(methodName, value, options);
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-			=> gameObject.BroadcastMessage(methodName, value, options);
 
 		/// <summary>Per-frame engine work (animation, navigation, ...), run after the scripts' Update.</summary>
 		internal virtual void EngineTick(float deltaTime) { }
@@ -239,9 +226,7 @@ namespace UnityEngine
 		public void InvokeRepeating(string methodName, float time, float repeatRate) => Loop.AddInvoke(this, methodName, time, repeatRate);
 		public void CancelInvoke() => Loop.CancelInvoke(this, null);
 		public void CancelInvoke(string methodName) => Loop.CancelInvoke(this, methodName);
-		public bool IsInvoking(string methodName) => Loop.IsInvoking(this, methodName);
 
-		public static void print(object message) => Debug.Log(message);
 	}
 
 	public class Transform : Component, IEnumerable
@@ -257,15 +242,6 @@ namespace UnityEngine
 		public int childCount => children.Count;
 		public Transform GetChild(int index) => children[index];
 		public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
-		public int GetSiblingIndex() => parentValue == null ? 0 : parentValue.children.IndexOf(this);
-		public void SetSiblingIndex(int index)
-		{
-			if (parentValue == null) return;
-			parentValue.children.Remove(this);
-			parentValue.children.Insert(Math.Min(index, parentValue.children.Count), this);
-		}
-		public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-		public void SetAsFirstSibling() => SetSiblingIndex(0);
 
 		public void SetParent(Transform newParent) => SetParent(newParent, true);
 		public void SetParent(Transform newParent, bool worldPositionStays)
@@ -309,7 +285,6 @@ namespace UnityEngine
 		}
 		public Vector3 lossyScale => parentValue == null ? localScale : Vector3.Scale(parentValue.lossyScale, localScale);
 		public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-		public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
 		public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
 		public Vector3 right => rotation * Vector3.right;
 		public Vector3 up => rotation * Vector3.up;
@@ -329,14 +304,8 @@ namespace UnityEngine
 			Vector3 d = point - position;
 			if (d.sqrMagnitude > 1e-10f) rotation = Quaternion.LookRotation(d);
 		}
-		public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
-		{
-			Quaternion q = Quaternion.Euler(eulers);
-			if (relativeTo == Space.Self) localRotation = localRotation * q; else rotation = q * rotation;
-		}
-		public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
-		public void Translate(Vector3 translation, Space relativeTo = Space.Self)
-			=> position += relativeTo == Space.Self ? TransformDirection(translation) : translation;
+
+		public void Rotate(float x, float y, float z) => localRotation = localRotation * Quaternion.Euler(x, y, z);
 
 		/// <summary>Finds a child by name, or by a path such as "Body/Head".</summary>
 		public Transform Find(string path)
@@ -349,12 +318,6 @@ namespace UnityEngine
 			}
 			return t;
 		}
-		public bool IsChildOf(Transform p)
-		{
-			for (Transform t = this; t != null; t = t.parentValue) if (t == p) return true;
-			return false;
-		}
-		public void DetachChildren() { foreach (Transform c in children.ToArray()) c.SetParent(null); }
 	}
 
 	/// <summary>Finds and calls methods by name, private ones included, as the engine's messages do.</summary>
