@@ -1,8 +1,7 @@
 // Stand-in for the screen indicators package (bl_IndicatorUtils, bl_IndicatorInfo,
-// bl_IndicatorManager): keeps one info per indicated object; nothing is drawn. Hide only flags the
+// bl_IndicatorManager): an info per indicated object; nothing is drawn. Hide only flags the
 // info as hidden, so the caller's info stays usable and can be shown again by clearing `hide`.
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 
 [Serializable]
@@ -31,37 +30,17 @@ public static class bl_IndicatorUtils
         info.Icon = icon;
         info.Color = color;
         info.hide = !visible;
-        bl_IndicatorManager.Add(info);
         return info;
     }
 }
 
 public static class bl_IndicatorManager
 {
-    private static readonly List<bl_IndicatorInfo> indicators = new List<bl_IndicatorInfo>();
-
-    /// <summary>The indicators kept, hidden ones included (those of destroyed targets are dropped).</summary>
-    public static IReadOnlyList<bl_IndicatorInfo> Indicators
-    {
-        get { return indicators; }
-    }
-
     public static void Hide(ref bl_IndicatorInfo info)
     {
         if (info != null)
         {
             info.hide = true;
         }
-    }
-
-    internal static void Add(bl_IndicatorInfo info)
-    {
-        indicators.RemoveAll(i => !UnityEngine.Object.IsAlive(i.Target));
-        indicators.Add(info);
-    }
-
-    internal static void ResetState()
-    {
-        indicators.Clear();
     }
 }

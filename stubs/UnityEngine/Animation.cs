@@ -157,7 +157,6 @@ namespace UnityEngine
 		}
 
 		public int fullPathHash { get { return m_FullPathHash; } }
-		public int shortNameHash { get { return m_ShortNameHash; } }
 		public int tagHash { get { return m_TagHash; } }
 		/// <summary>Integer part: completed cycles; fractional part: progress in the current one.</summary>
 		public float normalizedTime { get { return m_NormalizedTime; } }
@@ -170,10 +169,6 @@ namespace UnityEngine
 			return hash == m_FullPathHash || hash == m_ShortNameHash;
 		}
 
-		public bool IsTag(string tag)
-		{
-			return Animator.StringToHash(tag) == m_TagHash;
-		}
 	}
 
 	public class Animator : Behaviour

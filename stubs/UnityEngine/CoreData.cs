@@ -245,7 +245,6 @@ namespace UnityEngine.SceneManagement
 		internal int handle;
 		public string name { get; internal set; }
 		public int buildIndex { get; internal set; }
-		public bool isLoaded { get { int h = handle; return SceneManager.loaded.Any(s => s.handle == h); } }
 		public bool IsValid() => handle != 0;
 		internal static Scene Make(string name, int index) => new Scene { name = name, buildIndex = index, handle = ++handles };
 	}

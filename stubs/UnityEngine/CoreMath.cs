@@ -250,7 +250,6 @@ namespace UnityEngine
 		/// <summary>Rounds half to even, as the engine does.</summary>
 		public static float Round(float v) => (float)Math.Round(v);
 		public static float Floor(float v) => (float)Math.Floor(v);
-		public static float Ceil(float v) => (float)Math.Ceiling(v);
 		public static int CeilToInt(float v) => (int)Math.Ceiling(v);
 		public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
 		public static int Clamp(int v, int min, int max) => v < min ? min : v > max ? max : v;

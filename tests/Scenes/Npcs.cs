@@ -1,5 +1,5 @@
-// The host's part: NPC prefabs and their CharacterData as the game's scene holds them.
-// Used by the example and the tests (enemies, police, rampage, survival); keep this API stable:
+// Test scenes: NPC prefabs and their CharacterData as the game's scene holds them.
+// Used by the tests (enemies, police, rampage, survival, player, story, vehicles):
 //   Npcs.Register()  — the assets NPCs load by path (call after GameScene.Register, before the scene loads);
 //   Npcs.Character(type, behaviour, count, weapon = Melee) — a CharacterData whose one model is an NPC prefab;
 //   Npcs.Model(data, behaviour, weapon) — one more NPC prefab carrying that data;

@@ -1,4 +1,4 @@
-// The host's part for the story: the intro cutscene, the tutorial mission and the story missions,
+// Test scenes for the story: the intro cutscene, the tutorial mission and the story missions,
 // the objects the game's scene holds for them, each built as a scene loaded over the game scene
 // (additive). Call Register after GameScene.Register and Npcs.Register.
 using System.Collections.Generic;
