@@ -176,17 +176,8 @@ namespace UnityEngine
     }
 
     /// <summary>A vehicle wheel: a sphere of its radius that only holds its rigidbody up.</summary>
-    public class WheelCollider : Collider
+    public class WheelCollider : SphereCollider
     {
-        public float radius = 0.5f;
-
-        internal override PhysicsShape WorldShape()
-        {
-            Vector3 s = transform.lossyScale;
-            float scale = Math.Max(Math.Abs(s.x), Math.Max(Math.Abs(s.y), Math.Abs(s.z)));
-            Vector3 c = transform.TransformPoint(center);
-            return PhysicsShape.Capsule(c, c, radius * scale);
-        }
     }
 
     public class Rigidbody : Component
