@@ -108,7 +108,7 @@ public class PlayerTests
 		Assert.Equal(12, pistol.currentAmmo);
 
 		// Emptied with no reserve: the low-ammo offer opens (paused); once declined it stays shut.
-		Hold("Shot", 12f);
+		Hold("Shot", 16f);
 		Hold("Shot", 1f);
 		Assert.Equal("0+0", Ammo(pistol));
 		Assert.True(Engine.UI.ammoOffer.activeSelf);

@@ -134,6 +134,7 @@ public class RampageTests
 	public void SpawnsStayUnderTheCapsAndTheTutorialUsesItsPoints()
 	{
 		Start(tutorialCompleted: true, enemyCount: 50, time: 100f);
+		Engine.player.Immortality(100);   // the zombies must not end the mission by killing the player
 		rampage.points[0].StartMission();
 		EngineHost.Run(40f);
 		Assert.Equal(5, rampage.allBots.Count);
