@@ -1,7 +1,6 @@
 // Stand-in for the ads SDK (UnityEngine.Advertisements): ads are ready once Initialize was called;
-// a shown ad "plays" at once and reports its result to ShowOptions.resultCallback. The result is
-// Advertisement.nextResult (Finished unless the host or a test sets otherwise); an ad shown before
-// Initialize fails.
+// a shown ad "plays" to its end at once and reports Finished to ShowOptions.resultCallback; an ad
+// shown before Initialize fails.
 using System;
 
 namespace UnityEngine.Advertisements
@@ -20,9 +19,6 @@ namespace UnityEngine.Advertisements
 
     public static class Advertisement
     {
-        /// <summary>The result every shown ad reports.</summary>
-        public static ShowResult nextResult = ShowResult.Finished;
-
         private static bool initialized;
 
         public static void Initialize(string gameId)
@@ -47,7 +43,7 @@ namespace UnityEngine.Advertisements
 
         public static void Show(string placementId, ShowOptions options)
         {
-            ShowResult result = initialized ? nextResult : ShowResult.Failed;
+            ShowResult result = initialized ? ShowResult.Finished : ShowResult.Failed;
             Debug.Log("[Ads] shown " + (placementId ?? "default") + ": " + result);
             if (options != null && options.resultCallback != null)
             {
@@ -58,7 +54,6 @@ namespace UnityEngine.Advertisements
         internal static void ResetState()
         {
             initialized = false;
-            nextResult = ShowResult.Finished;
         }
     }
 }
