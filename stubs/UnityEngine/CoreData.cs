@@ -34,22 +34,21 @@ namespace UnityEngine
 
 	public static class Debug
 	{
-		/// <summary>Everything logged, newest last; echoed to the console when echo is set.</summary>
+		/// <summary>Everything logged, newest last.</summary>
 		public static readonly List<string> log = new List<string>();
-		public static bool echo;
 		static void Write(string line)
 		{
 			if (log.Count > 5000) log.RemoveRange(0, 1000);
 			log.Add(line);
-			if (echo) Console.Error.WriteLine(line);
 		}
 		public static void Log(object message) => Write(message?.ToString());
 		public static void LogError(object message) => Write("Error: " + message);
+		/// <summary>Scripts' exceptions are also kept in EngineHost.errors and shown on the console.</summary>
 		public static void LogException(Exception e)
 		{
 			EngineHost.errors.Add(e);
 			Write("Exception: " + e);
-			if (!echo) Console.Error.WriteLine("Exception: " + e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace?.Split('\n').FirstOrDefault());
+			Console.Error.WriteLine("Exception: " + e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace?.Split('\n').FirstOrDefault());
 		}
 		internal static void ResetState() => log.Clear();
 	}
