@@ -37,7 +37,7 @@ public static class GameScene
 			weapon.id = id;
 			weapon.type = id == WeaponID.Grenade ? Types.WeaponType.Grenade
 				: id >= WeaponID.Armature && id <= WeaponID.Baseball ? Types.WeaponType.Melee : Types.WeaponType.Pistol;
-			weapon.maxInClipBullets = weapon.type == Types.WeaponType.Melee || weapon.type == Types.WeaponType.Grenade ? 1 : id == WeaponID.Pistol ? 12 : id == WeaponID.Minigun ? 100 : 30;
+			weapon.maxInClipBullets = weapon.type == Types.WeaponType.Melee || weapon.type == Types.WeaponType.Grenade ? 1 : Database.weapons[(int)id].collarSize;
 			weapon.leftHand = Child(go, "LeftHand").transform;
 			weapon.rightHand = Child(go, "RightHand").transform;
 		});
@@ -92,6 +92,9 @@ public static class GameScene
 		ui.killStreakAnimation = ui.killStreak.gameObject.AddComponent<Animation>();
 		ui.headshotAnimation = Add<Animation>(hud, "Headshot");
 		ui.headshotAnimation.gameObject.AddComponent<Image>();
+		ui.headshotAnimation.gameObject.AddComponent<AnimationCallBack>();
+		ui.headshotAnimation.clip = new AnimationClip();
+		ui.headshotAnimation.clip.AddEvent(new AnimationEvent(1f, "AnimationCallBackHeadShot"));
 		ui.strickSprites = new List<Sprite> { new Sprite(), new Sprite(), new Sprite(), new Sprite(), new Sprite(), new Sprite() };
 		ui.rotation = Add<TouchControlsKit.TCKTouchpad>(hud, "Touchpad");
 		ui.hpOffer = Child(hud, "HPOffer");
@@ -107,7 +110,9 @@ public static class GameScene
 		so.Set("lowAmmoAD", Add<Text>(hud, "LowAmmoAD"));
 		so.Set("lowAmmoText", Add<Text>(hud, "LowAmmoText"));
 		so.Set("dialogNeedInternet", Child(hud, "DialogNeedInternet"));
-		so.Set("interactive", Child(hud, "Interactive"));
+		GameObject interactive = Child(hud, "Interactive");
+		interactive.SetActive(false);
+		so.Set("interactive", interactive);
 
 		resources.sounds = new AudioClip[16];
 		for (int i = 0; i < resources.sounds.Length; i++) resources.sounds[i] = new AudioClip { name = "Sound" + i };
@@ -153,7 +158,7 @@ public static class GameScene
 	/// <summary>A hero: inactive until Engine picks it by the stored playerId.</summary>
 	static PlayerBase Player(string name, GameObject camera, GameObject hud)
 	{
-		var go = new GameObject(name) { tag = "Player" };
+		var go = new GameObject(name) { tag = "Player", layer = Engine.LAYER_SHOOTABLE };
 		go.SetActive(false);
 		PlayerBase player = go.AddComponent<PlayerBase>();
 		go.AddComponent<CameraBehaviour>();

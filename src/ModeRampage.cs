@@ -82,6 +82,8 @@ public class ModeRampage : MonoBehaviour
         firstWin = PlayerPrefs.GetInt("firstWin", 0);
         spawnEnemyByPoints = FindObjectOfType<SpawnEnemyByPoints>();
         attackTimer = attackTime;
+        // A dead bot leaves allBots when its death event fires, freeing its slot under MAX_COUNT_BOT.
+        GameEngine.Engine.Events.EnemyDeath += ClearList;
     }
 
 
@@ -188,8 +190,8 @@ public class ModeRampage : MonoBehaviour
         isStartMission = true;
         startFrase.SetActive(false);
         timerObj.SetActive(true);
-        // Clears the flag set by DestroyAllBots, so the kill and death callbacks from the new
-        // mission are counted again.
+        // Clears the flag set by DestroyAllBots, so the kills of the new mission are counted
+        // again.
         isKill = false;
     }
 
@@ -313,10 +315,6 @@ public class ModeRampage : MonoBehaviour
 
     public void ClearList(NPCBase npc)
     {
-        // isKill suppresses the list and score updates triggered by the forced deaths in
-        // DestroyAllBots.
-        if (isKill)
-            return;
         allBots.Remove(npc);
     }
     public void AddScores(NPCBase npc)

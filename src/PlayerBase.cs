@@ -209,6 +209,7 @@ public class PlayerBase : Character, IDamagable
     {
         if (e == Events.DieInCar)
         {
+            transform.SetParent(null);
             DieProcess();
         }
         else if (e == Events.DieInBike)
@@ -557,7 +558,9 @@ public class PlayerBase : Character, IDamagable
     IEnumerator ExplodedDelay()
     {
         yield return new WaitForSeconds(3.2f);
-        RagdoolDisable();
+        // A hero killed during the wait stays down.
+        if (!dead)
+            RagdoolDisable();
     }
 
     bool beforeCarEquippedWeapon;

@@ -26,4 +26,19 @@ public class GameSessionTests
 		EngineHost.Run(0.5f);
 		Assert.Equal("70", GameScene.textHP.text);
 	}
+
+	[Fact]
+	public void TheLowHpNoticeShowsAtFiftyOrLessAndHidesAbove()
+	{
+		TestHost.Fresh();
+		TestHost.StartGame();
+		GameObject notice = Engine.UI.mainCanvas.transform.Find("OfferLowHP").gameObject;
+		Assert.False(notice.activeSelf);
+		Engine.player.Damage(50, null, DamageTypes.Direct, Vector3.zero, 0);
+		EngineHost.Run(0.5f);
+		Assert.True(notice.activeSelf);
+		Engine.player.HealthRegen(1);
+		EngineHost.Run(0.5f);
+		Assert.False(notice.activeSelf);
+	}
 }

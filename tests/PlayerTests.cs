@@ -95,17 +95,17 @@ public class PlayerTests
 		Engine.UI.changeWeapon.OnClick.Invoke();
 		EngineHost.Run(1f);
 		WeaponBase pistol = player.currentWeapon;
-		Assert.Equal("12+36", Ammo(pistol));
+		Assert.Equal("17+31", Ammo(pistol));
 		NPCBase npc = Npc(6f);
 		Hold("Shot", 0.3f);
-		Assert.Equal(npc.health - 25 * (12 - pistol.currentAmmo), npc.currentHealth);
-		Assert.InRange(pistol.currentAmmo, 9, 11);
+		Assert.Equal(npc.health - 25 * (17 - pistol.currentAmmo), npc.currentHealth);
+		Assert.InRange(pistol.currentAmmo, 14, 16);
 		TCKInput.HostPress("ReloadWeapon");
 		EngineHost.Run(0.1f);
 		Assert.True(pistol.reloadProgress);
 		TCKInput.HostRelease("ReloadWeapon");
 		EngineHost.Run(1.5f);
-		Assert.Equal(12, pistol.currentAmmo);
+		Assert.Equal(17, pistol.currentAmmo);
 
 		// Emptied with no reserve: the low-ammo offer opens (paused); once declined it stays shut.
 		Hold("Shot", 16f);
@@ -118,7 +118,7 @@ public class PlayerTests
 		Hold("Shot", 0.5f);
 		Assert.False(Engine.UI.ammoOffer.activeSelf);
 		player.AddBonus(Bonuses.ClipCurrentWeapon, 2);   // the offer's reward: two clips, one loaded
-		Assert.Equal("12+12", Ammo(pistol));
+		Assert.Equal("17+17", Ammo(pistol));
 		Assert.False(pistol.iDontNeedAmmo);
 
 		// Pick-ups by trigger.
@@ -129,7 +129,7 @@ public class PlayerTests
 		Item("Weapon", Object.Instantiate(UnityEngine.Resources.Load<GameObject>("Weapons/Pistol")));
 		EngineHost.Run(0.2f);
 		Assert.Equal(3, player.weapons.Count);
-		Assert.Equal("12+24", Ammo(pistol));
+		Assert.Equal("17+34", Ammo(pistol));
 		player.HealthRegen(100);
 		GameObject medkit = Item("Medkit");
 		medkit.AddComponent<ItemMedkit>();
@@ -146,7 +146,7 @@ public class PlayerTests
 		EngineHost.Run(0.5f);
 		Assert.Equal(50f, player.currentArmor);
 		Assert.Equal(40, Engine.Status.money);
-		Assert.Equal("12+34", Ammo(pistol));
+		Assert.Equal("17+44", Ammo(pistol));
 		Assert.Equal("30+70", Ammo(player.weapons.Last()));
 		Lever lever = Item("Interactive").AddComponent<Lever>();
 		EngineHost.Run(0.2f);
@@ -236,6 +236,19 @@ public class PlayerTests
 	}
 
 	[Fact]
+	public void AHeroKilledWhileKnockedDownByABlastStaysDown()
+	{
+		Start();
+		player.Damage(20, Engine.UI.transform, DamageTypes.Explosion, Vector3.zero, 5);
+		EngineHost.Run(1f);
+		player.Damage(500, Engine.UI.transform, DamageTypes.Explosion, Vector3.zero, 5);
+		EngineHost.Run(4f);
+		Assert.True(player.dead);
+		Assert.True(player.isRagdoll);
+		Assert.NotEqual(Animator.StringToHash("WakeUp"), player.animator.GetCurrentAnimatorStateInfo(0).tagHash);
+	}
+
+	[Fact]
 	public void AmmoIsSavedPerPlayerAfterTheTutorialAndLoadedNextSession()
 	{
 		TestHost.Fresh();
@@ -248,13 +261,13 @@ public class PlayerTests
 		EngineHost.Run(1f);
 		player.weapons[0].currentAmmo = 5;
 		EngineHost.Run(30f);
-		Assert.Equal(41, PlayerPrefs.GetInt("bullets1Pistol"));
+		Assert.Equal(36, PlayerPrefs.GetInt("bullets1Pistol"));
 
 		string prefs = PlayerPrefs.path;
 		EngineHost.Reset();
 		PlayerPrefs.path = prefs;
 		TestHost.StartGame(3f);
 		Assert.Same(GameScene.players[1], player);
-		Assert.Equal(new[] { "Pistol 12+29", "AK47 30+60", "Baseball 1+0" }, player.weapons.Select(w => w.id + " " + Ammo(w)));
+		Assert.Equal(new[] { "Pistol 17+19", "AK47 30+60", "Baseball 1+0" }, player.weapons.Select(w => w.id + " " + Ammo(w)));
 	}
 }

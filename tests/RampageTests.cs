@@ -161,27 +161,40 @@ public class RampageTests
 		Assert.Same(ModeDataSurvival.waves[point.id], GameScene.mode.wave);
 	}
 
-	[Fact]
-	public void AfterTheTutorialRaidsComeWithTheAlertAndOneToThreeRaiders()
+	/// <summary>Runs until eight raids have come, each raider shot dead; returns how many each brought.</summary>
+	static List<int> EightRaids()
 	{
-		Start(tutorialCompleted: true);
 		var raids = new List<int>();
-		for (int i = 0; i < 80 && raids.Count < 8; i++)
+		for (int i = 0; i < 1600 && raids.Count < 8; i++)
 		{
-			int before = rampage.allBots.Count;
-			EngineHost.Run(20f);
+			EngineHost.Run(1f);
 			if (Engine.UI.alertPanel.activeSelf)
 			{
 				EngineHost.Run(0.5f);
 				Assert.False(rampage.isAttackAlert);
-				raids.Add(rampage.allBots.Count - before);
+				raids.Add(rampage.allBots.Count(b => !b.dead));
 				Engine.UI.alertPanel.SetActive(false);
-				rampage.allBots.ForEach(Kill);
-				rampage.allBots.Clear();
+				rampage.allBots.ToList().ForEach(Kill);
 			}
 		}
+		return raids;
+	}
+
+	[Fact]
+	public void AfterTheTutorialRaidsComeWithTheAlertAndOneToThreeRaidersBeforeAndAfterAWonMission()
+	{
+		Start(tutorialCompleted: true);
+		Engine.player.Immortality(10000);
+		List<int> raids = EightRaids();
 		Assert.Equal(8, raids.Count);
 		Assert.All(raids, n => Assert.InRange(n, 1, 3));
 		Assert.Contains(raids.Skip(1), n => n > 1);   // each raid counts its own raiders
+
+		rampage.points[0].StartMission();
+		EngineHost.Run(15f);
+		Kill(rampage.allBots[0]);
+		Kill(rampage.allBots[0]);
+		Assert.True(Loaded("HUDReward"));
+		Assert.Equal(8, EightRaids().Count);
 	}
 }

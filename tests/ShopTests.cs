@@ -17,6 +17,7 @@ public class ShopTests
 	static void StartShop(int startMoney)
 	{
 		TestHost.Fresh();
+		Npcs.Register();
 		PlayerPrefs.SetInt("money", startMoney);
 		EngineHost.RegisterAsset("UI/VendingMachineWeapon", EngineHost.Prefab("VMW", go =>
 		{
@@ -40,11 +41,6 @@ public class ShopTests
 			offer.btnPurchase = Add<Transform>(go, "Purchase").gameObject;
 		}));
 		TestHost.StartGame();
-
-		// The headshot animation ends with its callback.
-		Engine.UI.headshotAnimation.gameObject.AddComponent<AnimationCallBack>();
-		Engine.UI.headshotAnimation.clip = new AnimationClip();
-		Engine.UI.headshotAnimation.clip.AddEvent(new AnimationEvent(1f, "AnimationCallBackHeadShot"));
 
 		health = Machine("Health", VendingMachineTypes.Health, "Interactive");
 		health.healthRegen = new MinMax(10, 20);
@@ -130,11 +126,12 @@ public class ShopTests
 			Assert.Equal("COMBO X" + kills, Engine.UI.killStreak.text);
 		}
 
-		// A headshot (as NPCBase shows it) covers the strike image until its animation ends.
-		Engine.UI.ChangeStrikeImage(5, 5, false);
-		Engine.UI.isActiveHeadShot = true;
-		Engine.UI.headshotAnimation.Play();
-		Engine.Status.RecordKill();
+		// A headshot kill covers the strike image until the headshot animation ends.
+		NPCBase npc = Object.Instantiate(Npcs.Character(EnemyID.Gangster, NPCBase.BehaviorType.Aggro, 1).models[0], new Vector3(0, 0, 40), Quaternion.identity);
+		npc.canRespawn = false;
+		npc.gameObject.SetActive(true);
+		EngineHost.Frame();
+		npc.Damage(1000, Engine.playerTransfrom, DamageTypes.Weapon, npc.head.position, 0);
 		Assert.Same(Engine.UI.strickSprites[5], strike.sprite);
 		EngineHost.Run(1.1f);
 		Assert.False(Engine.UI.isActiveHeadShot);
@@ -239,7 +236,7 @@ public class ShopTests
 		Assert.True(Engine.UI.ammoOffer.activeSelf);
 		Assert.Equal(0f, Time.timeScale);
 		Engine.UI.GetAmmo();
-		Assert.Equal(24, pistol.currentAmmo + pistol.reloadBullets);
+		Assert.Equal(34, pistol.currentAmmo + pistol.reloadBullets);
 		Assert.False(Engine.UI.ammoOffer.activeSelf);
 		Assert.Equal(1f, Time.timeScale);
 		Assert.Empty(EngineHost.errors);

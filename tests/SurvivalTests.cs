@@ -121,7 +121,7 @@ public class SurvivalTests
 		Assert.Equal("WAVE 5", Engine.UI.currentWave.text);
 		Assert.Equal(100 + 150 + 200 + 250, Engine.Status.money);
 		Assert.Equal(75f, player.currentHealth);
-		Assert.Equal(48 - 12 + 40, player.weapons.Find(w => w.id == WeaponID.Pistol).reloadBullets);
+		Assert.Equal(48 - 17 + 40, player.weapons.Find(w => w.id == WeaponID.Pistol).reloadBullets);
 		Assert.Equal(50 - 30, player.weapons.Find(w => w.id == WeaponID.AK47).reloadBullets);
 		Assert.Contains(player.weapons, w => w.id == WeaponID.Grenade);
 		Assert.Contains(Enumerable.Range(0, SceneManager.sceneCount), i => SceneManager.GetSceneAt(i).name == "HUDRatebox");

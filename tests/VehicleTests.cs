@@ -181,6 +181,23 @@ public class VehicleTests
 	}
 
 	[Fact]
+	public void AHeroKilledInHisCarOutlivesTheWreckOnTheGroundWhereItWas()
+	{
+		Start();
+		VehicleBase car = Car(Engine.playerTransfrom.position + new Vector3(0, 0, 3));
+		Vector3 at = car.transform.position;
+		Click();
+		car.Damage(500, null, DamageTypes.Weapon, Vector3.zero, 0);
+		EngineHost.Run(12f);
+		Assert.False(car);
+		Assert.True(Engine.player);
+		Assert.True(Engine.player.dead);
+		Assert.Null(Engine.playerTransfrom.parent);
+		Assert.Equal(at, Engine.playerTransfrom.position);
+		Assert.Empty(EngineHost.errors);
+	}
+
+	[Fact]
 	public void ACrashAtSpeedFiveOrMoreHurtsBothSidesAndTwoVehiclesOnlyCompareSpeeds()
 	{
 		Start();

@@ -262,6 +262,8 @@ namespace GameEngine
 					break;
 				
 				case Offers.LowHP:
+					if (offerLowHP.activeSelf != value)
+						offerLowHP.SetActive(value);
 					break;
 				
 				default:
