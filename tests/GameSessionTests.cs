@@ -25,20 +25,16 @@ public class GameSessionTests
 		Engine.player.Damage(30, null, DamageTypes.Direct, Vector3.zero, 0);
 		EngineHost.Run(0.5f);
 		Assert.Equal("70", GameScene.textHP.text);
-	}
 
-	[Fact]
-	public void TheLowHpNoticeShowsAtFiftyOrLessAndHidesAbove()
-	{
-		TestHost.Fresh();
-		TestHost.StartGame();
+		// The low-HP notice shows at 50 HP or less and hides above.
 		GameObject notice = Engine.UI.mainCanvas.transform.Find("OfferLowHP").gameObject;
 		Assert.False(notice.activeSelf);
-		Engine.player.Damage(50, null, DamageTypes.Direct, Vector3.zero, 0);
+		Engine.player.Damage(20, null, DamageTypes.Direct, Vector3.zero, 0);
 		EngineHost.Run(0.5f);
 		Assert.True(notice.activeSelf);
 		Engine.player.HealthRegen(1);
 		EngineHost.Run(0.5f);
 		Assert.False(notice.activeSelf);
 	}
+
 }

@@ -174,7 +174,7 @@ public class RampageTests
 				Assert.False(rampage.isAttackAlert);
 				raids.Add(rampage.allBots.Count(b => !b.dead));
 				Engine.UI.alertPanel.SetActive(false);
-				rampage.allBots.ToList().ForEach(Kill);
+				rampage.allBots.ForEach(Kill);
 			}
 		}
 		return raids;

@@ -177,23 +177,13 @@ public class VehicleTests
 		Assert.Equal(0f, far.taken);
 		Assert.Equal(0f, other.taken);
 		Assert.True(Engine.player.dead);
-		Assert.Empty(EngineHost.errors);
-	}
 
-	[Fact]
-	public void AHeroKilledInHisCarOutlivesTheWreckOnTheGroundWhereItWas()
-	{
-		Start();
-		VehicleBase car = Car(Engine.playerTransfrom.position + new Vector3(0, 0, 3));
-		Vector3 at = car.transform.position;
-		Click();
-		car.Damage(500, null, DamageTypes.Weapon, Vector3.zero, 0);
-		EngineHost.Run(12f);
+		// The dead driver is off the car and outlives the wreck, on the ground where it stood.
+		EngineHost.Run(10f);
 		Assert.False(car);
 		Assert.True(Engine.player);
-		Assert.True(Engine.player.dead);
 		Assert.Null(Engine.playerTransfrom.parent);
-		Assert.Equal(at, Engine.playerTransfrom.position);
+		Assert.Equal(centre, Engine.playerTransfrom.position);
 		Assert.Empty(EngineHost.errors);
 	}
 
