@@ -28,8 +28,8 @@ public class FreeWeapon : Offer
     {
         AppMetrica.Instance.ReportEvent("AD сделан оффер: " + id);
         mrp = FindObjectOfType<MissionRampagePoint>();
-        // The game is paused while the offer is shown. Only an accepted ad or a
-        // closed-after-accept resumes it.
+        // The game is paused while the offer is shown. An accepted ad or closing the offer
+        // resumes it.
         Time.timeScale = 0;
         icon.sprite = Utils.GetWeaponIcon(id);
 
@@ -99,7 +99,7 @@ public class FreeWeapon : Offer
             options.resultCallback = HandleShowResult;
             Advertisement.Show("interstitial", options);
         }
-        else if(isHave && id == WeaponID.Minigun)
+        else
         {
             isHave = false;
             mrp.StartMission();

@@ -33,9 +33,9 @@ public class VendingMachine : MonoBehaviour, IInteractive {
                 Audio2D.Play(Engine.Resources.sounds[6], 2.0f);
                 Engine.Status.ChangeMoney(-cost);
                 Audio2D.Play(soundUse, 4f);
-                // The +1 keeps the roll inclusive of max when MinMax holds ints, since
+                // max + 1 keeps the roll inclusive of max when MinMax holds ints, since
                 // Random.Range excludes its upper bound for integers.
-                Engine.player.HealthRegen(Random.Range(healthRegen.min, healthRegen.max) + 1);
+                Engine.player.HealthRegen(Random.Range(healthRegen.min, healthRegen.max + 1));
             } else {
                 Audio2D.Play(Engine.Resources.sounds[7], 2.0f);
             }

@@ -1,5 +1,6 @@
 // Jobs J11 (money and kill streaks), J12 (vending machines), J13 (offers, ads and purchases) on the
 // example's game scene plus vending machines, a rampage point and the UI prefabs the HUD loads.
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using DraveLio;
@@ -268,6 +269,16 @@ public class ShopTests
 		Assert.True(offer == null);
 		Assert.True(minigun.iDontNeedAmmo);
 		Assert.Equal(1f, Time.timeScale);
+
+		// An offer with no interstitial to show closes at once.
+		point.gameObject.SetActive(true);
+		Engine.UI.ToggleOffer(Offers.FreeWeapon, true, WeaponID.Shotgun);
+		EngineHost.Frame();
+		var other = Object.FindObjectOfType<FreeWeapon>();
+		other.Close(false);
+		EngineHost.Frame();
+		Assert.True(other == null);
+		Assert.Equal(1f, Time.timeScale);
 	}
 
 	[Fact]
@@ -343,8 +354,14 @@ public class ShopTests
 		Assert.Equal(1, Loaded("ADNotLoaded"));
 		EngineHost.Run(0.2f);
 		Assert.Equal(0, Loaded("ADNotLoaded"));
-		Time.timeScale = 1f;
-		Assert.True(ADManager.Show(ADManager.ADTypes.INTERSTITIAL, true));
+		// A ready ad plays; its result reaches the callback a frame later and time runs again.
+		var results = new List<bool>();
+		Assert.True(ADManager.Show(ADManager.ADTypes.REWARDED_VIDEO, true, results.Add));
+		Assert.Equal(1f, Time.timeScale);
+		EngineHost.Frame();
+		Assert.True(ADManager.Show(ADManager.ADTypes.INTERSTITIAL, true, results.Add));
+		EngineHost.Frame();
+		Assert.Equal(new[] { true, true }, results);
 
 		EngineHost.LoadScene(GameScene.NAME);
 		EngineHost.Run(181f);

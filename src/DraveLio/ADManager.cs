@@ -210,7 +210,11 @@ namespace DraveLio
                     {
                         // Frees memory before handing the screen to the ad.
                         GameEngine.Utils.OptimizeMemory();
-                        Advertisement.Show();
+                        Advertisement.Show(new ShowOptions { resultCallback = result =>
+                        {
+                            if (result == ShowResult.Failed) instance.onInterstitialFailedToLoad();
+                            else instance.onInterstitialClosed();
+                        } });
                     }
                     else
                     {
@@ -226,6 +230,11 @@ namespace DraveLio
                     if (Advertisement.IsReady("rewardedVideo"))
                     {
                         GameEngine.Utils.OptimizeMemory();
+                        Advertisement.Show("rewardedVideo", new ShowOptions { resultCallback = result =>
+                        {
+                            if (result == ShowResult.Finished) instance.onRewardedVideoFinished(0, "rewardedVideo");
+                            else instance.onRewardedVideoClosed(false);
+                        } });
                     }
                     else
                     {

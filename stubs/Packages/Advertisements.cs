@@ -36,9 +36,9 @@ namespace UnityEngine.Advertisements
             return initialized;
         }
 
-        public static void Show()
+        public static void Show(ShowOptions options)
         {
-            Show(null, null);
+            Show(null, options);
         }
 
         public static void Show(string placementId, ShowOptions options)
