@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using GameEngine;
 
@@ -26,11 +27,10 @@ public class ModeDataSurvival {
 				// Takes the first attribute whatever its name. A missing child element makes
 				// SelectSingleNode return null, which throws here.
 				waveInfo.id = int.Parse(node.Attributes.Item(0).InnerText);
-				// float.Parse uses the current culture, so the decimal separator in the file must
-				// match it.
-				waveInfo.hpMultiplicator = float.Parse(node.SelectSingleNode("hpMultiplicator").InnerText);
-				waveInfo.damageMultiplicator = float.Parse(node.SelectSingleNode("damageMultiplicator").InnerText);
-				waveInfo.lootMultiplicator = float.Parse(node.SelectSingleNode("lootMultiplicator").InnerText);
+				// Decimals in the file use a dot, whatever the device's culture.
+				waveInfo.hpMultiplicator = float.Parse(node.SelectSingleNode("hpMultiplicator").InnerText, CultureInfo.InvariantCulture);
+				waveInfo.damageMultiplicator = float.Parse(node.SelectSingleNode("damageMultiplicator").InnerText, CultureInfo.InvariantCulture);
+				waveInfo.lootMultiplicator = float.Parse(node.SelectSingleNode("lootMultiplicator").InnerText, CultureInfo.InvariantCulture);
 				waveInfo.nextWaveTimeout = int.Parse(node.SelectSingleNode("nextWaveTimeout").InnerText);
 				waveInfo.specialMessageForRampage = node.SelectSingleNode("specialMessageID").InnerText;
 				waveInfo.specialMessageID = node.SelectSingleNode("specialMessageID").InnerText;

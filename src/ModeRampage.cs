@@ -124,7 +124,7 @@ public class ModeRampage : MonoBehaviour
         {
             // With timer at 75.4 this shows "01:15": minutes from the integer part, seconds from
             // the remainder.
-            timerText.text = string.Format("{0:00}:{1:00}", (int)timer / 60, timer % 60);
+            timerText.text = string.Format("{0:00}:{1:00}", (int)timer / 60, (int)timer % 60);
             timer -= Time.deltaTime;
 
             if (timer <= 0)
@@ -143,7 +143,8 @@ public class ModeRampage : MonoBehaviour
                 {
                     MissionFailed();
                 }
-
+                // The mission is over, so this frame's spawn tick must not add a bot.
+                return;
             }
 
             currentTimer += Time.deltaTime;

@@ -110,7 +110,7 @@ public class ModeSurvival : GameModes
 
                     if (NavMesh.SamplePosition(randomDirection, out NavMeshHit hit, 150, 1 << n))
                     {
-                        Collider[] rays = Physics.OverlapSphere(hit.position, 150, LayerMask.NameToLayer("Node"));
+                        Collider[] rays = Physics.OverlapSphere(hit.position, 150, 1 << LayerMask.NameToLayer("Node"));
                         bool isFree = true;
 
                         for (int k = 0; k < rays.Length; k++)
@@ -210,7 +210,7 @@ public class ModeSurvival : GameModes
 
             if (NavMesh.SamplePosition(randomDirection, out NavMeshHit hit, 250, 1 << layer))
             {
-                Collider[] rays = Physics.OverlapSphere(hit.position, 250, LayerMask.NameToLayer("Node"));
+                Collider[] rays = Physics.OverlapSphere(hit.position, 250, 1 << LayerMask.NameToLayer("Node"));
                 bool isFree = true;
 
                 for (int k = 0; k < rays.Length; k++)

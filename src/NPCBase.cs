@@ -679,10 +679,10 @@ public class NPCBase : Character, IDamagable
         switch (behtype)
         {
             case BehaviorType.Civilian:
-                if (type != DamageTypes.Explosion)
+                if (type != DamageTypes.Explosion && !source.CompareTag("Vehicle"))
                 {
-                    // Civilians flee at three times their base speed. An explosion instead knocks
-                    // them into ragdoll for 3.7 s.
+                    // Civilians flee at three times their base speed. An explosion or a vehicle
+                    // instead knocks them into ragdoll for 3.7 s.
                     agent.speed = prevspeed * 3;
                     ChangeAction(EnemyActions.Run);
                     break;

@@ -1485,9 +1485,9 @@ public class PlayerBase : Character, IDamagable
         temp.ToggleRenderer(false);
         if (reloadBullets >= 0)
         {
-            // Any count of 0 or more has one clip subtracted. For example, 90 with a clip of 30
-            // leaves 60.
-            temp.reloadBullets = reloadBullets - temp.maxInClipBullets;
+            // A count of at least one clip has one clip subtracted. For example, 90 with a clip of
+            // 30 leaves 60. A smaller count all goes to the reserve.
+            temp.reloadBullets = reloadBullets >= temp.maxInClipBullets ? reloadBullets - temp.maxInClipBullets : reloadBullets;
         }
         temp.PutInInventory(true);
 

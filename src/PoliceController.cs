@@ -49,7 +49,7 @@ public class PoliceController : MonoBehaviour
 	/// </summary>
 	public void AddRaiting(float value)
 	{
-		this.raiting += value;
+		this.raiting = Mathf.Max(this.raiting + value, 0f);
 		if (this.raiting >= 10f)
 		{
 			this.currentPoliceCount = PoliceController.PoliceCount.Hard;

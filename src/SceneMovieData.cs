@@ -92,8 +92,8 @@ public class SceneMovieData : MonoBehaviour
 			this.act.messageKey = string.Empty;
 		}
 		// A zero delay means this shot stays until the act ends. Once the index passes the last
-		// shot the condition stays true, so the index keeps climbing until the act ends.
-		if (this.cameras.timeToNextCamera > 0f && this.actTime > this.cameras.timeToNextCamera)
+		// shot it stays there until the act ends.
+		if (this.cameras.timeToNextCamera > 0f && this.actTime > this.cameras.timeToNextCamera && (int)this.camerasIndex < this.act.cameras.Length)
 		{
 			this.camerasIndex += 1;
 			if ((int)this.camerasIndex < this.act.cameras.Length)

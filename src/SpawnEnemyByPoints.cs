@@ -133,6 +133,10 @@ public class SpawnEnemyByPoints : MonoBehaviour
         }
     }
 
+    void OnDisable(){
+        Engine.Events.Trigger -= OnTrigger;
+    }
+
     public void SetOnOverlay(){
        
        

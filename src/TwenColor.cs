@@ -21,6 +21,11 @@ public class TwenColor : MonoBehaviour
         img.DOColor(endColor, duration).SetLoops(-1).SetUpdate(UpdateType.Late, true);
     }
 
+    void OnDisable()
+    {
+        img.DOKill();
+    }
+
     // Update is called once per frame
     void Update()
     {

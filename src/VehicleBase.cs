@@ -214,8 +214,8 @@ public class VehicleBase : MonoBehaviour, IDamagable{
         }
 
         // explosionPosition was a local offset until now; from this point it is a world position,
-        // lowered by 2 units.
-        explosionPosition += transform.position;
+        // turned with the vehicle and lowered by 2 units.
+        explosionPosition = transform.position + transform.rotation * explosionPosition;
         explosionPosition.y -= 2;
 
         if (Effect)

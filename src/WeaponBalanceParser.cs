@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Globalization;
 using System.Xml;
 using GameEngine;
 
@@ -28,8 +29,8 @@ public class WeaponBalanceParser : MonoBehaviour {
 
 			WeaponBalance wb = new WeaponBalance();
 			WeaponID wt = (WeaponID)Enum.Parse(typeof(WeaponID), node.Attributes.Item(0).InnerText);
-			wb.damage = float.Parse(node.SelectSingleNode("damage").InnerText); 
-			wb.recoil = float.Parse(node.SelectSingleNode("recoil").InnerText); 
+			wb.damage = float.Parse(node.SelectSingleNode("damage").InnerText, CultureInfo.InvariantCulture); 
+			wb.recoil = float.Parse(node.SelectSingleNode("recoil").InnerText, CultureInfo.InvariantCulture); 
 
 			WeaponBalanceParser.list[(int)wt] = wb;
 		}

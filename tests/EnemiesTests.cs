@@ -147,6 +147,9 @@ public class EnemiesTests
 		civilian.Damage(1, Engine.playerTransfrom, DamageTypes.Weapon, Vector3.zero, 0);
 		Assert.Equal(EnemyActions.Run, civilian.currentAction);
 		Assert.Equal(4.5f, civilian.GetComponent<NavMeshAgent>().speed);
+		civilian.Damage(1, car.transform, DamageTypes.Weapon, Vector3.zero, 10);
+		Assert.Equal(EnemyActions.Ragdoll, civilian.currentAction);
+		Assert.True(civilian.GetComponent<NavMeshAgent>().isStopped);
 		civilian.Damage(1, Engine.playerTransfrom, DamageTypes.Explosion, Vector3.zero, 1);
 		Assert.True(civilian.isRagdoll);
 		Assert.Empty(EngineHost.errors);

@@ -269,5 +269,10 @@ public class PlayerTests
 		TestHost.StartGame(3f);
 		Assert.Same(GameScene.players[1], player);
 		Assert.Equal(new[] { "Pistol 17+19", "AK47 30+60", "Baseball 1+0" }, player.weapons.Select(w => w.id + " " + Ammo(w)));
+
+		// Fewer rounds than a clip all go to the reserve.
+		player.FreeWeapon(WeaponID.Shotgun, 5);
+		EngineHost.Run(1f);
+		Assert.Equal("7+5", Ammo(player.weapons.Last()));
 	}
 }

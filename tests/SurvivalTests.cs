@@ -1,5 +1,6 @@
 // Issue 3: survival waves (J6) from Triggers.StartGame and MissionWavePoint, and the game's config data (J17).
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
 using GameEngine;
@@ -209,6 +210,16 @@ public class SurvivalTests
 			+ "<nextWaveTimeout>1</nextWaveTimeout><specialMessageID>NextWave</specialMessageID>"
 			+ "<balance><zombie type=\"Zombie\" count=\"1\"/><zombie type=\"Zombie\" count=\"2\"/></balance></wave></modes></config>"));
 		Assert.Equal(waves.Count, ModeDataSurvival.waves.Count);
+
+		// Decimals are read with a dot on a device whose culture writes a comma.
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		ModeDataSurvival.Load("<?xml version=\"1.0\"?><config><modes><wave id=\"1\"><hpMultiplicator>1.5</hpMultiplicator>"
+			+ "<damageMultiplicator>1</damageMultiplicator><lootMultiplicator>1</lootMultiplicator><nextWaveTimeout>1</nextWaveTimeout>"
+			+ "<specialMessageID>NextWave</specialMessageID></wave></modes></config>");
+		CultureInfo.CurrentCulture = culture;
+		Assert.Equal(1.5f, ModeDataSurvival.waves[waves.Count].hpMultiplicator);
+		ModeDataSurvival.waves.RemoveAt(waves.Count);
 
 		string json = JsonHelper.ToJson(new[] { new WeaponBalance { damage = 25, recoil = 0.5f }, new WeaponBalance { damage = 35, recoil = 1 } });
 		Assert.StartsWith("{\"Items\":[", json);

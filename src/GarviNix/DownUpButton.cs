@@ -11,6 +11,7 @@ namespace GarviNix
 	{
 		#region PRIVATE_DATA
 		Image image;
+		Color defaultColor;
 		#endregion
 
         public Color pressedColor = Color.gray;
@@ -23,6 +24,7 @@ namespace GarviNix
 			if (image == null)
 			{
 				image = GetComponent<Image>();
+				defaultColor = image.color;
 			}
 			
 			image.color = pressedColor;
@@ -32,9 +34,9 @@ namespace GarviNix
 		{
 			base.OnPointerUp(eventData);
 			
-			// Restores white, not the original colour; OnPointerUp before any down leaves image
-			// null here.
-			image.color = Color.white;
+			// Restores the colour the image had before the first press; OnPointerUp before any
+			// down leaves image null here.
+			image.color = defaultColor;
 		}
 		#endregion
 	}

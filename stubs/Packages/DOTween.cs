@@ -1,5 +1,5 @@
 // Stand-in for the tween library (DG.Tweening): the shortcuts the scripts call (DOLocalJump on a
-// Transform, DOColor on a UI Text) and the settings chained on them (SetLoops, SetUpdate). Tweens
+// Transform, DOColor on a UI Text), the settings chained on them (SetLoops, SetUpdate) and DOKill. Tweens
 // really run: each is advanced every frame by a hidden runner component added to its target's
 // GameObject (so it pauses while that object is inactive), in scaled time, or in unscaled time after
 // SetUpdate(..., true). Late tweens are advanced in the same engine tick, just before LateUpdate.
@@ -119,6 +119,12 @@ namespace DG.Tweening
             tween.apply = t => target.color = Color.Lerp(start, endValue, t);
             return TweenRunner.Start(tween, target, target.gameObject, duration);
         }
+
+        /// <summary>Stops every tween of the target where it stands.</summary>
+        public static void DOKill(this Component target)
+        {
+            TweenRunner.Kill(target);
+        }
     }
 
     /// <summary>Hidden component that advances the tweens of its GameObject each frame.</summary>
@@ -139,6 +145,11 @@ namespace DG.Tweening
             tween.duration = duration;
             tweens.Add(tween);
             return tween;
+        }
+
+        internal static void Kill(UnityEngine.Object target)
+        {
+            tweens.RemoveAll(t => t.target == target);
         }
 
         internal override void EngineTick(float deltaTime)
