@@ -1,6 +1,6 @@
 // Stand-in for the tween library (DG.Tweening): the shortcuts the scripts call (DOLocalJump on a
-// Transform, DOColor on a UI Text), the settings chained on them (SetLoops, SetUpdate) and DOKill. Tweens
-// really run: each is advanced every frame by a hidden runner component added to its target's
+// Transform, DOColor on a UI Text, DOKill), and the settings chained on them (SetLoops, SetUpdate).
+// Tweens really run: each is advanced every frame by a hidden runner component added to its target's
 // GameObject (so it pauses while that object is inactive), in scaled time, or in unscaled time after
 // SetUpdate(..., true). Late tweens are advanced in the same engine tick, just before LateUpdate.
 // Start values are taken when the tween is created; loops restart from them.
