@@ -1,4 +1,4 @@
-// Enemies, civilians and the police (jobs J7 and J8) on the example's game scene with the NPCs of Npcs.
+// Enemies, civilians and the police on the example's game scene with the NPCs of Npcs.
 using System.Collections.Generic;
 using System.Linq;
 using GameEngine;

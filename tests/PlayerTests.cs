@@ -1,4 +1,4 @@
-// Job J9 (the player) on the example's game scene: touch input through the touch-controls stand-in,
+// The player on the example's game scene: touch input through the touch-controls stand-in,
 // pick-ups by trigger, damage, death and restore, kick, grenades and ammo kept per player.
 using System.Linq;
 using GameEngine;

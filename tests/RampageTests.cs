@@ -1,4 +1,4 @@
-// Rampage missions and raids (job J5) on the example's game scene with rampage points and the NPCs of Npcs.
+// Rampage missions and raids on the example's game scene with rampage points and the NPCs of Npcs.
 using System.Collections.Generic;
 using System.Linq;
 using GameEngine;

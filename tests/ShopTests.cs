@@ -1,4 +1,4 @@
-// Jobs J11 (money and kill streaks), J12 (vending machines), J13 (offers, ads and purchases) on the
+// Money and kill streaks, vending machines, offers, ads and purchases on the
 // example's game scene plus vending machines, a rampage point and the UI prefabs the HUD loads.
 using System.Collections.Generic;
 using System.Linq;
@@ -104,7 +104,7 @@ public class ShopTests
 	}
 
 	[Fact]
-	public void J11_MoneyChangesAndKillStreaksShowOnTheHudAndPay()
+	public void MoneyChangesAndKillStreaksShowOnTheHudAndPay()
 	{
 		StartShop(100);
 		Engine.Status.ChangeMoney(50);
@@ -145,7 +145,7 @@ public class ShopTests
 	}
 
 	[Fact]
-	public void J12_MachinesHealSellWeaponsAndPayForAnAd()
+	public void MachinesHealSellWeaponsAndPayForAnAd()
 	{
 		StartShop(400);
 		Engine.player.currentHealth = 50;
@@ -195,7 +195,7 @@ public class ShopTests
 	}
 
 	[Fact]
-	public void J13_OffersStopTimeAndTheirAdsGiveHealthWeaponArmorAndAmmo()
+	public void OffersStopTimeAndTheirAdsGiveHealthWeaponArmorAndAmmo()
 	{
 		StartShop(0);
 		Engine.player.currentArmor = 0;

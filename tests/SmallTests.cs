@@ -1,4 +1,4 @@
-// Jobs J14 (hero choice), J15 (settings), J16 (localized labels) and J18 (small behaviours).
+// Hero choice, settings, localized labels and small behaviours.
 using System.Collections.Generic;
 using System.Linq;
 using GameEngine;
@@ -30,7 +30,7 @@ public class SmallTests
 	}
 
 	[Fact]
-	public void J14_HeroesUnlockUpToTheOpenIdAndTheClickedHeroPlaysTheNextSession()
+	public void HeroesUnlockUpToTheOpenIdAndTheClickedHeroPlaysTheNextSession()
 	{
 		TestHost.Fresh();
 		CharacterSelector sweet = null, trevor = null;
@@ -57,7 +57,7 @@ public class SmallTests
 	}
 
 	[Fact]
-	public void J15_SettingsSceneOpensAndClosesAndSettingsReachCameraAndEnemies()
+	public void SettingsSceneOpensAndClosesAndSettingsReachCameraAndEnemies()
 	{
 		TestHost.Fresh();
 		PlayerPrefs.SetString("settings", JsonUtility.ToJson(new SettingsManager.Settings { sensitivity = 2f, sensitivityAIM = 0.8f, difficulty = 1.5f }));
@@ -89,7 +89,7 @@ public class SmallTests
 	}
 
 	[Fact]
-	public void J16_LabelsShowTheirTranslationInCaseWithAppendedValuesAndDefaults()
+	public void LabelsShowTheirTranslationInCaseWithAppendedValuesAndDefaults()
 	{
 		TestHost.Fresh();
 		LocLabel upper = null, plain = null, missing = null;
@@ -123,7 +123,7 @@ public class SmallTests
 	}
 
 	[Fact]
-	public void J18_HudFadeTransitionCoversInRealTimeAndFadeOutHidesInGameTime()
+	public void HudFadeTransitionCoversInRealTimeAndFadeOutHidesInGameTime()
 	{
 		TestHost.Fresh();
 		TestHost.StartGame();
@@ -148,7 +148,7 @@ public class SmallTests
 	}
 
 	[Fact]
-	public void J18_GarviNixButtonsDebounceAndTintAndTheScrollFixForwards()
+	public void GarviNixButtonsDebounceAndTintAndTheScrollFixForwards()
 	{
 		TestHost.Fresh();
 		Image image = Make<Image>("Button");
@@ -192,7 +192,7 @@ public class SmallTests
 	}
 
 	[Fact]
-	public void J18_RestartReloadsTheGameScene()
+	public void RestartReloadsTheGameScene()
 	{
 		TestHost.Fresh();
 		TestHost.StartGame();
@@ -205,7 +205,7 @@ public class SmallTests
 	}
 
 	[Fact]
-	public void J18_TimedObjectsLoopTheirTweensScheduleTheSirenAndExpire()
+	public void TimedObjectsLoopTheirTweensScheduleTheSirenAndExpire()
 	{
 		TestHost.Fresh();
 		var alert = new GameObject("Alert");
@@ -250,7 +250,7 @@ public class SmallTests
 	}
 
 	[Fact]
-	public void J18_PoolPlaysInTurnAndFilesPreferencesAndExtensionsKeepTheirRules()
+	public void PoolPlaysInTurnAndFilesPreferencesAndExtensionsKeepTheirRules()
 	{
 		TestHost.Fresh();
 		Npcs.Register();

@@ -1,4 +1,4 @@
-// Jobs J2-J4: the intro, the tutorial and the story missions, StoryScene over the game scene.
+// The intro, the tutorial and the story missions, StoryScene over the game scene.
 using System.Collections.Generic;
 using System.Linq;
 using GameEngine;

@@ -1,4 +1,4 @@
-// Issue 3: survival waves (J6) from Triggers.StartGame and MissionWavePoint, and the game's config data (J17).
+// Survival waves from Triggers.StartGame and MissionWavePoint, and the game's config data.
 using System;
 using System.Globalization;
 using System.Linq;

@@ -1,4 +1,4 @@
-// J10: vehicles (damage, detonation, crashes, getting in and out, fuel), on the example's game
+// Vehicles (damage, detonation, crashes, getting in and out, fuel), on the example's game
 // scene with vehicle prefabs built here as the game's scene holds them.
 using GameEngine;
 using TouchControlsKit;
@@ -86,7 +86,7 @@ public class VehicleTests
 			point.transform.position = at + offset;
 			point.prefabs = new[] { prefab };
 		}
-		GameScene.mode.enabled = false; // the waves are J6's
+		GameScene.mode.enabled = false; // no survival waves in this scene
 		EngineHost.Frame();
 		Engine.Events.OnTrigger(Triggers.StartGame);
 		EngineHost.Run(0.8f);
