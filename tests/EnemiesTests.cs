@@ -232,7 +232,7 @@ public class EnemiesTests
 		AIBase ai = go.AddComponent<AIBase>();
 		go.AddComponent<SCIK>();
 		ai.patrolPath = ai.runAwayPath = path;
-		ai.reaction = go.AddComponent<AIReactionСitizen>();
+		ai.reaction = go.AddComponent<AIReactionCitizen>();
 		go.SetActive(true);
 
 		var reached = new List<Vector3>();

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class AIReactionСitizen : AIReaction {
+public class AIReactionCitizen : AIReaction {
 	public override AIBase.Behavior Execute(AIBase.Events type, AIBase.Behavior behavior) {
 
 		switch(type) {
