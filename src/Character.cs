@@ -123,9 +123,9 @@ public class Character : SerializedMonoBehaviour {
 	public void DrawBloodOnGround() {
 		RaycastHit hit;
 
-		// Casts down up to 10 units from the third bone, hitting only layer 13; the effect is
+		// Casts down up to 10 units from the third bone, hitting only the ground layer; the effect is
 		// lifted 0.025 to sit above the surface.
-		if (Physics.Raycast(bones[2].transform.position, -Vector3.up, out hit, 10, 1 << 13)) {
+		if (Physics.Raycast(bones[2].transform.position, -Vector3.up, out hit, 10, 1 << Engine.LAYER_GROUND)) {
 			SCPoolEffects.Spawn ("DeadEffect", hit.point + new Vector3(0, 0.025f, 0));
 		}
 

@@ -220,10 +220,10 @@ public class ModeRampage : MonoBehaviour
         if (isAttack)
         {
             // Casts down from 150 units above a spot on the ring. A spot counts only if the first
-            // thing hit is on layer 13, so roofs and props are rejected.
+            // thing hit is on the ground layer, so roofs and props are rejected.
             if (Physics.Raycast(Links.playerTransform.position + Vector3.up * 150 + RandomRing(respawnRingRadius), Vector3.down, out RaycastHit raycastHit, 150, -1))
             {
-                if (raycastHit.collider.gameObject.layer == 13)
+                if (raycastHit.collider.gameObject.layer == GameEngine.Engine.LAYER_GROUND)
                 {
                     if (allBots.Count < MAX_COUNT_BOT)
                     {
@@ -266,7 +266,7 @@ public class ModeRampage : MonoBehaviour
                     {
                         if (Physics.Raycast(Links.playerTransform.position + Vector3.up * 150 + RandomRing(respawnRingRadius), Vector3.down, out RaycastHit raycastHit, 150, -1))
                         {
-                            if (raycastHit.collider.gameObject.layer == 13)
+                            if (raycastHit.collider.gameObject.layer == GameEngine.Engine.LAYER_GROUND)
                             {
                                 if (allBots.Count < MAX_COUNT_BOT)
                                 {

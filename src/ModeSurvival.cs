@@ -356,7 +356,7 @@ public class ModeSurvival : GameModes
 
                 if (Physics.Raycast(playerPosition + RandomRing(respawnRingRadius), Vector3.down, out hit, 100, -1))
                 {
-                    if (hit.collider.gameObject.layer == 13)
+                    if (hit.collider.gameObject.layer == Engine.LAYER_GROUND)
                     {
                         waveZombies[i].transform.position = hit.point;
                         waveZombies[i].gameObject.SetActive(true);

@@ -873,7 +873,7 @@ public class NPCBase : Character, IDamagable
         float t = Time.time;
 
         // Scheduled first, so any early return below still keeps the 0.7 s cadence.
-        nextLogicTime = t + 0.7f;
+        nextLogicTime = t + GameEngine.Engine.ENEMY_LOGIC_DELAY;
 
         switch (behtype)
         {

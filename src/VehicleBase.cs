@@ -110,7 +110,7 @@ public class VehicleBase : MonoBehaviour, IDamagable{
                 i.gameObject.SetActive(false);
             }
         }
-        gameObject.layer = 9;
+        gameObject.layer = Engine.LAYER_MAP;
     }
 
     /// <summary>
