@@ -240,14 +240,11 @@ public class NPCBase : Character, IDamagable
                         case 1:
                             if (targetDistance < CalculateAttackDistance() && CalculateVisible())
                             {
-                               float rang = rangedAcc/2;
-
-                                float maxhealth5 = attackTarget.root.GetComponentInChildren<PlayerBase>().health * 0.2f;
-                                float currentPlayerHealth = attackTarget.root.GetComponentInChildren<PlayerBase>().currentHealth;
+                               float hitChance = rangedAcc/2;
 
                                 if (attackTarget.root.GetComponentInChildren<PlayerBase>().health * 0.2f > attackTarget.root.GetComponentInChildren<PlayerBase>().currentHealth)
                                 {
-                                    rang = rangedAcc/2;
+                                    hitChance = rangedAcc/2;
                                 }
 
                                 if (data.audioShoot.Length > 0)
@@ -265,7 +262,7 @@ public class NPCBase : Character, IDamagable
                                     // each miss adds 0.05. For example, with rangedAcc 0.4 the
                                     // chance is 0.2, then 0.25, 0.3 and so on until a shot
                                     // connects.
-                                    if (Random.value < rang + rangedinc && type == WeaponType.Ranged)
+                                    if (Random.value < hitChance + rangedinc && type == WeaponType.Ranged)
                                     {
                                         if (targetInVehicle)
                                         {

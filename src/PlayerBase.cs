@@ -952,7 +952,7 @@ public class PlayerBase : Character, IDamagable
 
             Vector3 forward = cam.forward - cam.up / 5f;
 
-            Vector3 MF = cam.forward;
+            Vector3 aimForward = cam.forward;
 
             Kick();
 
@@ -960,7 +960,7 @@ public class PlayerBase : Character, IDamagable
             {
                 if (cameraBehaviour.aimIsRightSide == false)
                 {
-                    MF -= (cam.right / 3f);
+                    aimForward -= (cam.right / 3f);
                 }
 
                 forward.y = Mathf.Clamp(forward.y - 4, -0.4f, 0.35f);
@@ -968,7 +968,7 @@ public class PlayerBase : Character, IDamagable
                 if (SomethingInFront())
                 {
                     forward.y = Mathf.Clamp(forward.y, 0.0f, 0.0f);
-                    MF.y = Mathf.Clamp(MF.y, 0f, 1.0f);
+                    aimForward.y = Mathf.Clamp(aimForward.y, 0f, 1.0f);
                 }
 
                 if (SomethingInFrontAim(2) && currentWeapon && !currentWeapon.reloadProgress)
@@ -989,7 +989,7 @@ public class PlayerBase : Character, IDamagable
 
                 if (crouch)
                 {
-                    MF.y = Mathf.Clamp(MF.y, -0.7f, 0.4f);
+                    aimForward.y = Mathf.Clamp(aimForward.y, -0.7f, 0.4f);
 
                     if (cameraBehaviour.aimIsRightSide == false)
                     {
@@ -1008,7 +1008,7 @@ public class PlayerBase : Character, IDamagable
                 }
 
                 // Both aim rotations are smoothed at a rate of 10 per second, not set directly.
-                aimRotationAux = Quaternion.Lerp(aimRotationAux, Quaternion.LookRotation((transformToRotate.position + MF + cam.up * recoil / 10f) - transformToRotate.position), 10f * Time.deltaTime);
+                aimRotationAux = Quaternion.Lerp(aimRotationAux, Quaternion.LookRotation((transformToRotate.position + aimForward + cam.up * recoil / 10f) - transformToRotate.position), 10f * Time.deltaTime);
 
                 aimRotationSpineAux = Quaternion.Lerp(aimRotationSpineAux, Quaternion.LookRotation((transformToRotate.position + forward + cam.up * recoil / 5f) - transformToRotate.position) * new Quaternion(0, 0, lean, 1) * startSpineRot, 10f * Time.deltaTime);
             }
@@ -1141,12 +1141,12 @@ public class PlayerBase : Character, IDamagable
 
         if (inMoveState && !climbing)
         {
-            Vector3 MF = xAxis * cam.right;
-            Vector3 MB = yAxis * cam.forward;
-            MF.y = 0;
-            MB.y = 0;
-            moveAxis = MB + MF;
-            Vector3 MM = cam.forward;
+            Vector3 moveRight = xAxis * cam.right;
+            Vector3 moveForward = yAxis * cam.forward;
+            moveRight.y = 0;
+            moveForward.y = 0;
+            moveAxis = moveForward + moveRight;
+            Vector3 lookForward = cam.forward;
 
             if (TCKInput.GetAction("Sprint", EActionEvent.Press))
             {
@@ -1158,11 +1158,11 @@ public class PlayerBase : Character, IDamagable
 
                 if (cameraBehaviour.aimIsRightSide == false && crouch)
                 {
-                    MM -= (cam.right / 2f);
+                    lookForward -= (cam.right / 2f);
                 }
 
-                MM.y = 0;
-                rotationAux = Quaternion.LookRotation((transformToRotate.position + MM) - transformToRotate.position);
+                lookForward.y = 0;
+                rotationAux = Quaternion.LookRotation((transformToRotate.position + lookForward) - transformToRotate.position);
             }
 
             transformToRotate.rotation = Quaternion.Lerp(animator.transform.rotation, rotationAux, 10f * Time.deltaTime);
@@ -1313,7 +1313,7 @@ public class PlayerBase : Character, IDamagable
     {
     }
 
-    IEnumerator WeaponSwitchProgress(int numberP)
+    IEnumerator WeaponSwitchProgress(int weaponID)
     {
         // The first half of switchWeaponTime keeps the old weapon shown. The model swap happens at
         // the halfway point.
@@ -1327,7 +1327,7 @@ public class PlayerBase : Character, IDamagable
             currentWeapon.ToggleRenderer(false);
         }
 
-        currentWeaponID = numberP;
+        currentWeaponID = weaponID;
         currentWeapon = GetCurrentWeapon();
 
         if (OnWeaponSwitch != null)

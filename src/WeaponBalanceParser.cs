@@ -22,9 +22,9 @@ public class WeaponBalanceParser : MonoBehaviour {
 		xmlDoc.XmlResolver = null;
 		xmlDoc.LoadXml(xml);
 
-		var d0 = xmlDoc.ChildNodes[1];
+		var root = xmlDoc.ChildNodes[1];
 
-		foreach (XmlNode node in d0.ChildNodes) {
+		foreach (XmlNode node in root.ChildNodes) {
 			if (node.LocalName != "item") continue;
 
 			WeaponBalance wb = new WeaponBalance();
