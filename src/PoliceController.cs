@@ -66,7 +66,7 @@ public class PoliceController : MonoBehaviour
 			this.StartActivate(true, 1, false);
 			return;
 		}
-		if ((double)this.raiting >= 0.9)
+		if (this.raiting >= 0.9)
 		{
 			this.currentPoliceCount = PoliceController.PoliceCount.Easy;
 			this.policeTic = 0.05f;

@@ -93,10 +93,10 @@ public class SceneMovieData : MonoBehaviour
 		}
 		// A zero delay means this shot stays until the act ends. Once the index passes the last
 		// shot it stays there until the act ends.
-		if (this.cameras.timeToNextCamera > 0f && this.actTime > this.cameras.timeToNextCamera && (int)this.camerasIndex < this.act.cameras.Length)
+		if (this.cameras.timeToNextCamera > 0f && this.actTime > this.cameras.timeToNextCamera && this.camerasIndex < this.act.cameras.Length)
 		{
 			this.camerasIndex += 1;
-			if ((int)this.camerasIndex < this.act.cameras.Length)
+			if (this.camerasIndex < this.act.cameras.Length)
 			{
 				this.TransferCamera();
 			}

@@ -10,6 +10,6 @@ public class SpawnVehicle : DynamicSpawnItem
 		// The flag makes spawning happen once per point, even if StartGame fires again.
 		if(isActive) return;
 		isActive = true;
-		GameObject vehicle = Instantiate(prefabs.Random(), transform.position, transform.rotation) as GameObject;
+		GameObject vehicle = Instantiate(prefabs.Random(), transform.position, transform.rotation);
 	}
 }
